@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class AnimatorDisabler : MonoBehaviour {
+
+	/// <summary>
+	/// Throws if no Animator is on this object.
+	/// </summary>
+	public void DisableAnimator()
+	{
+		Animator anim = GetComponent<Animator> ();
+		anim.enabled = false;
+	}
+}
