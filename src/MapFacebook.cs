@@ -168,6 +168,7 @@ public class MapFacebook : MonoBehaviour {
 	}
 
 	void Start(){
+		MakeFBRequests();
 		if (InviteFriendDialog.ShowAskFriend) {
 			InviteFriendDialog.ShowAskFriend = false;
 			inviteFriendsDialog.ShowDialog();
