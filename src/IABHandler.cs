@@ -31,6 +31,7 @@ public class IABHandler : MonoBehaviour {
 		}
 		Instance = this;
 		DontDestroyOnLoad(gameObject);
+		saveManager.SyncFailAction = () => Debug.LogError("The cloud save failed; its local copy was wiped");
 		if (!DataManager.Instance.Initialized) {
 			DataManager.Instance.Initialize();
 		}

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Runtime.Serialization.Formatters.Binary;
 using Xunit;
 
 /// <summary>
@@ -8,11 +7,6 @@ using Xunit;
 /// </summary>
 public class DataManagerTests : Fresh
 {
-	[Serializable]
-	public class Foreign
-	{
-	}
-
 	public DataManagerTests()
 	{
 		Data.Initialize();
@@ -109,12 +103,7 @@ public class DataManagerTests : Fresh
 		Data.Initialize();
 		Assert.Equal(7, Upgrades[3].Amount);
 
-		using (FileStream file = File.Create(Path.Combine(Folder, "info.dat")))
-		{
-#pragma warning disable SYSLIB0011
-			new BinaryFormatter().Serialize(file, new Foreign());
-#pragma warning restore SYSLIB0011
-		}
+		WriteForeignSave();
 		NewProcess();
 		Data.Initialize();
 		Assert.Equal(0, Upgrades[3].Amount);

@@ -74,6 +74,24 @@ public class Fresh : IDisposable
 		return level;
 	}
 
+	[Serializable]
+	public class Foreign
+	{
+	}
+
+	/// <summary>
+	/// A save file holding a type that is not the game's.
+	/// </summary>
+	public void WriteForeignSave()
+	{
+		using (FileStream file = File.Create(Path.Combine(Folder, "info.dat")))
+		{
+#pragma warning disable SYSLIB0011
+			new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(file, new Foreign());
+#pragma warning restore SYSLIB0011
+		}
+	}
+
 	public void Dispose()
 	{
 		try
