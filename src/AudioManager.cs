@@ -201,7 +201,7 @@ public class AudioManager : MonoBehaviour {
 
     public void PlayCrusherEffectLaser()
     {
-		PlayCrusherEffectElec();
+		PlaySound(audioSources[11]);
     }
 
 	public void PlayGameOverFail()

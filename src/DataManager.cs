@@ -471,8 +471,7 @@ public class DataManager
         if (SPFacebook.instance.IsLoggedIn && SPFacebook.instance.userInfo != null && SPFacebook.instance.userInfo.CurrentLevelDataInfo != null)
         {
             float totalScore = this.GetTotalLevelScore();
-            // Here only the cached progress is updated, and only ever raised. Nothing is submitted
-            // from this branch.
+            // The cached progress is only ever raised, then submitted so friends see it.
             if (nextLevelId > SPFacebook.instance.userInfo.CurrentLevelDataInfo.CurrentLevel || totalScore > SPFacebook.instance.userInfo.CurrentLevelDataInfo.Score)
             {
                 // update local variables before submit
@@ -487,6 +486,7 @@ public class DataManager
                 // update local memory
                 SPFacebook.instance.userInfo.CurrentLevelDataInfo.CurrentLevel = nextLevelId;
                 SPFacebook.instance.userInfo.CurrentLevelDataInfo.Score = totalScore;
+                SPFacebook.instance.userInfo.SubmitNewLevel(nextLevelId, totalScore, false);
             }
         }
         else if (SPFacebook.instance.IsLoggedIn && SPFacebook.instance.userInfo != null)

@@ -103,9 +103,8 @@ public class SymbolController : MonoBehaviour
 
         if (controller.extras != null)
         {
-            // ClearExtraObjects also clears the cane and lock just assigned above, so this branch
-            // leaves this symbol without a lock or cane overlay.
-            ClearExtraObjects();
+            // Only the old crusher overlays are freed; the lock and cane just given stay.
+            ClearCrusherExtraObjects();
             if (this.extras == null)
             {
                 this.extras = new ArrayList();
@@ -166,6 +165,14 @@ public class SymbolController : MonoBehaviour
 
     public void ClearExtraObjects()
     {
+        ClearCrusherExtraObjects();
+        ClearCaneExtraObject();
+        ClearLockExtraObject();
+
+    }
+
+    public void ClearCrusherExtraObjects()
+    {
         if (extras != null)
         {
             foreach (GameObject symbol in extras)
@@ -178,9 +185,6 @@ public class SymbolController : MonoBehaviour
             }
             extras.Clear();
         }
-        ClearCaneExtraObject();
-        ClearLockExtraObject();
-
     }
 
     public void ClearLockExtraObject()

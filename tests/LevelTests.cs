@@ -106,6 +106,30 @@ public class LevelTests : Game
 	}
 
 	[Fact]
+	public void ABorderCopyOfALockedCrusherCellKeepsItsLock()
+	{
+		Start(11);
+		PlayLevel(60);
+		Do("click IntroNextButton");
+		SymbolController cell = Board()[1, 1];
+		Assert.NotNull(cell.Extras);
+		GameController game = Find<GameController>();
+		cell.IsLocked = true;
+		cell.ExtrasLockObject = game.freezLocksPooler.GetPooledObject();
+		cell.ExtrasLockObject.SetActive(true);
+
+		game.CheckSides();
+
+		// Row 1 is mirrored above the top row.
+		Vector3 above = cell.transform.position + new Vector3(0, Data.NoRows, 0);
+		SymbolController copy = EngineHost.LiveObjects.Select(o => o.GetComponent<SymbolController>())
+			.Single(s => s != null && s.gameObject.activeInHierarchy && Vector3.Distance(s.transform.position, above) < 0.1f);
+		Assert.True(copy.IsLocked);
+		Assert.True(copy.ExtrasLockObject != null && copy.ExtrasLockObject.activeSelf);
+		Assert.Equal(cell.Extras.Count, copy.Extras.Count);
+	}
+
+	[Fact]
 	public void ABonusLevelStartsFromItsLayoutAndIsWonByReachingTheEndLayout()
 	{
 		Start();

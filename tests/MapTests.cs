@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.Json;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -87,6 +88,21 @@ public class MapTests : Game
 		Assert.Equal("Anna Ben Pat", string.Join(" ", EngineHost.LiveObjects.Where(o => o.activeInHierarchy && o.GetComponent<LeaderBoardEntry>() != null)
 			.OrderBy(o => ChildText(o, "EntryPosition")).Select(o => ChildText(o, "EntryName"))));
 		Assert.Empty(EngineHost.Errors);
+	}
+
+	[Fact]
+	public void AWonLevelIsSubmittedSoFriendsSeeThePlayersProgress()
+	{
+		Start(1, Social);
+		Do("click ConnectButton");
+		PlayLevel(5);
+		Do("click IntroNextButton", "drag 1 2 up", "wait 2", "drag 3 1 right", "wait 12");
+		using (JsonDocument social = JsonDocument.Parse(File.ReadAllText(Path.Combine(Folder, "social.json"))))
+		{
+			JsonElement player = social.RootElement.GetProperty("player");
+			Assert.Equal(5, player.GetProperty("level").GetInt32());
+			Assert.Equal(50, player.GetProperty("score").GetSingle());
+		}
 	}
 
 	private static string ChildText(GameObject entry, string name)

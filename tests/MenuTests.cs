@@ -110,6 +110,10 @@ public class MenuTests : Game
 		AudioManager.Instance.PlayCheerText(0);
 		Assert.Equal(2, EngineHost.SoundsStarted.Count(s => s == "sweet"));
 
+		// Every crusher sound but the electric one is the laser.
+		AudioManager.Instance.PlayCrusherEffectLaser();
+		Assert.Equal("laser", EngineHost.SoundsStarted.Last());
+
 		// Menu buttons click on press.
 		Do("click RateButton");
 		Assert.Contains("clickmenu", EngineHost.SoundsStarted);
