@@ -48,29 +48,12 @@ public class Fresh : IDisposable
 	}
 
 	/// <summary>
-	/// Sets a serialized field by name, as the engine's loader does.
-	/// </summary>
-	public static void Set(object target, string field, object value)
-	{
-		for (Type t = target.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null)
-			{
-				f.SetValue(target, value);
-				return;
-			}
-		}
-		throw new ArgumentException(field);
-	}
-
-	/// <summary>
 	/// A level asset with the given fields; the others keep their defaults.
 	/// </summary>
 	public static LevelData Level(params (string field, object value)[] fields)
 	{
 		LevelData level = ScriptableObject.CreateInstance<LevelData>();
-		foreach (var f in fields) Set(level, f.field, f.value);
+		foreach (var f in fields) SceneBuilder.Set(level, f.field, f.value);
 		return level;
 	}
 

@@ -128,7 +128,7 @@ namespace Amazon.CognitoSync.SyncManager
 			if (failure != null)
 			{
 				EventHandler<SyncFailureEvent> handler = OnSyncFailure;
-				if (handler != null) handler(this, new SyncFailureEvent(failure));
+				if (handler != null) handler(this, new SyncFailureEvent());
 			}
 			else
 			{
@@ -196,7 +196,7 @@ namespace Amazon.CognitoSync.SyncManager
 					local.TryGetValue(pair.Key, out mine);
 					if (pair.Value.SyncCount <= (mine == null ? 0 : mine.SyncCount)) continue;
 					Record theirs = new Record(pair.Key, pair.Value.Value, pair.Value.SyncCount, pair.Value.IsDeleted, false);
-					if (mine != null && mine.Modified) conflicts.Add(new SyncConflict(theirs, mine));
+					if (mine != null && mine.Modified) conflicts.Add(new SyncConflict(theirs));
 					else changes.Add(theirs);
 				}
 

@@ -41,15 +41,12 @@ namespace Amazon.CognitoSync.SyncManager
 	{
 		internal readonly Record remoteRecord;
 
-		internal SyncConflict(Record remoteRecord, Record localRecord)
+		internal SyncConflict(Record remoteRecord)
 		{
 			this.remoteRecord = remoteRecord;
-			LocalRecord = localRecord;
 		}
 
 		internal string Key { get { return remoteRecord.Key; } }
-
-		public Record LocalRecord { get; private set; }
 
 		public Record ResolveWithRemoteRecord() { return remoteRecord; }
 	}
@@ -61,8 +58,6 @@ namespace Amazon.CognitoSync.SyncManager
 
 	public class SyncFailureEvent : EventArgs
 	{
-		internal SyncFailureEvent(Exception exception) { Exception = exception; }
-
-		public Exception Exception { get; private set; }
+		internal SyncFailureEvent() { }
 	}
 }

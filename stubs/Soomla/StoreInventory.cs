@@ -86,16 +86,14 @@ namespace Soomla.Store
 		}
 
 		/// <summary>
-		/// Raises each owned item's balance to at least 1; returns how many owned items there are.
+		/// Raises each owned item's balance to at least 1; unpaid, nothing is owned.
 		/// </summary>
-		public static int RestoreTransactions()
+		public static void RestoreTransactions()
 		{
-			if (owned.Count == 0) return 0;
 			Dictionary<string, int> balances = Load();
 			foreach (string itemId in owned)
 				if (Balance(balances, itemId) < 1) balances[itemId] = 1;
 			Save(balances);
-			return owned.Count;
 		}
 
 		/// <summary>

@@ -24,7 +24,6 @@ namespace UnityEngine
 	public sealed class Sprite : Object
 	{
 		public Rect rect { get; private set; }
-		public Texture2D texture { get; private set; }
 		public float pixelsPerUnit { get; private set; }
 
 		/// <summary>
@@ -34,7 +33,7 @@ namespace UnityEngine
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
 		{
-			return new Sprite { texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit, name = texture == null ? "" : texture.name };
+			return new Sprite { rect = rect, pixelsPerUnit = pixelsPerUnit, name = texture == null ? "" : texture.name };
 		}
 	}
 
@@ -43,12 +42,6 @@ namespace UnityEngine
 		private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 
 		internal Material() { }
-
-		public Material(Material source)
-		{
-			name = source.name;
-			foreach (KeyValuePair<string, float> pair in source.floats) floats[pair.Key] = pair.Value;
-		}
 
 		public float GetFloat(string propertyName)
 		{
@@ -62,23 +55,20 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		[SerializeField] private bool enabledValue = true;
-		[SerializeField] private Material sharedMaterialValue;
 		[SerializeField] private int sortingOrderValue;
 		private Material instanceMaterial;
 
 		public bool enabled { get { return enabledValue; } set { enabledValue = value; } }
 		public int sortingOrder { get { return sortingOrderValue; } set { sortingOrderValue = value; } }
-		public Material sharedMaterial { get { return sharedMaterialValue; } set { sharedMaterialValue = value; } }
 
 		/// <summary>
-		/// This renderer's own copy of the shared material, made on first use.
+		/// This renderer's own material, made on first use.
 		/// </summary>
 		public Material material
 		{
 			get
 			{
-				if (instanceMaterial == null)
-					instanceMaterial = sharedMaterialValue == null ? new Material() : new Material(sharedMaterialValue);
+				if (instanceMaterial == null) instanceMaterial = new Material();
 				return instanceMaterial;
 			}
 		}
@@ -109,7 +99,6 @@ namespace UnityEngine
 		[SerializeField] private float endWidth;
 
 		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-		public Vector3 GetPosition(int index) { return positions[index]; }
 
 		public void SetWidth(float start, float end)
 		{
@@ -132,12 +121,10 @@ namespace UnityEngine
 		}
 
 		[SerializeField] internal List<AnimationEvent> events = new List<AnimationEvent>();
-		internal string lastTrigger;
 
 		public void SetTrigger(string name)
 		{
 			if (!isActiveAndEnabled) return;
-			lastTrigger = name;
 			foreach (AnimationEvent e in events.Where(e => e.trigger == name).ToArray())
 				foreach (MonoBehaviour b in gameObject.GetComponents<MonoBehaviour>())
 					Engine.SendMessage(b, e.method);
@@ -221,7 +208,6 @@ namespace UnityEngine
 			}
 		}
 
-		public float orthographicSize { get { return orthographicSizeValue; } set { orthographicSizeValue = value; } }
 		public Rect rect { get { return rectValue; } set { rectValue = value; } }
 
 		public Vector3 ScreenToWorldPoint(Vector3 position) { return position; }

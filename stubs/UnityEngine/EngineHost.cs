@@ -143,8 +143,6 @@ namespace UnityEngine
 			animator.events.Add(new Animator.AnimationEvent { trigger = trigger, method = methodName });
 		}
 
-		public static string LastTrigger(Animator animator) { return animator.lastTrigger; }
-
 		/// <summary>
 		/// This frame's touches; they hold until the next call.
 		/// </summary>

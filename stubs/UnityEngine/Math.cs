@@ -221,11 +221,6 @@ namespace UnityEngine
 			this.x = x; this.y = y; this.width = width; this.height = height;
 		}
 
-		public bool Contains(Vector2 point)
-		{
-			return point.x >= x && point.x <= x + width && point.y >= y && point.y <= y + height;
-		}
-
 		public override string ToString() { return string.Format("(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height); }
 	}
 
@@ -234,8 +229,6 @@ namespace UnityEngine
 		public Vector3 center, size;
 
 		public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-
-		public Vector3 extents { get { return size * 0.5f; } }
 	}
 
 	public struct Color

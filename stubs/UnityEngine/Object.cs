@@ -301,12 +301,6 @@ namespace UnityEngine
 			foreach (Coroutine c in Engine.coroutines)
 				if (c.owner == this && c.methodName == methodName) c.stopped = true;
 		}
-
-		public void StopAllCoroutines()
-		{
-			foreach (Coroutine c in Engine.coroutines)
-				if (c.owner == this) c.stopped = true;
-		}
 	}
 
 	public class Transform : Component, IEnumerable
@@ -345,7 +339,6 @@ namespace UnityEngine
 		}
 
 		public Transform root { get { return parentValue == null ? this : parentValue.root; } }
-		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }

@@ -28,11 +28,10 @@ namespace UnityEngine
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
-	public enum KeyCode { None = 0, Escape = 27 }
+	public enum KeyCode { Escape = 27 }
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public TouchPhase phase { get; set; }
 		public float deltaTime { get; set; }
@@ -66,11 +65,6 @@ namespace UnityEngine
 			return button == 0 && touches.Length > 0 && (touches[0].phase == TouchPhase.Ended || touches[0].phase == TouchPhase.Canceled);
 		}
 
-		public static bool GetMouseButton(int button)
-		{
-			return button == 0 && touches.Length > 0 && !GetMouseButtonUp(0);
-		}
-
 		/// <summary>
 		/// "Mouse X" and "Mouse Y": how far the mouse moved since the last frame.
 		/// </summary>
@@ -83,7 +77,7 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum RuntimePlatform { WindowsEditor = 7, Android = 11 }
 
 	public class AsyncOperation : YieldInstruction { }
 
@@ -199,7 +193,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { EngineHost.Write("log", message); }
-		public static void LogWarning(object message) { EngineHost.Write("warning", message); }
 		public static void LogError(object message) { EngineHost.Write("error", message); }
 		public static void LogException(Exception exception) { EngineHost.Write("exception", exception); }
 	}

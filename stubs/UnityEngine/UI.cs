@@ -2,7 +2,6 @@
 // events and pointer handlers, without drawing.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using UnityEngine.EventSystems;
 
@@ -67,7 +66,6 @@ namespace UnityEngine.Events
 		private List<UnityAction> listeners = new List<UnityAction>();
 
 		public void AddListener(UnityAction call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
 		public void RemoveAllListeners() { listeners.Clear(); }
 
 		public void Invoke()
@@ -241,23 +239,15 @@ namespace UnityEngine.UI
 	}
 
 	/// <summary>
-	/// Holds a UI mesh's real vertices; the stream lists them by triangle when triangles are set.
+	/// Holds a UI mesh's real vertices.
 	/// </summary>
 	public class VertexHelper
 	{
 		private readonly List<UIVertex> vertices = new List<UIVertex>();
-		private readonly List<int> indices = new List<int>();
 
 		public int currentVertCount { get { return vertices.Count; } }
 
 		public void AddVert(UIVertex vertex) { vertices.Add(vertex); }
-
-		public void AddTriangle(int a, int b, int c)
-		{
-			indices.Add(a);
-			indices.Add(b);
-			indices.Add(c);
-		}
 
 		public void PopulateUIVertex(ref UIVertex vertex, int index) { vertex = vertices[index]; }
 
@@ -266,7 +256,7 @@ namespace UnityEngine.UI
 		public void GetUIVertexStream(List<UIVertex> stream)
 		{
 			stream.Clear();
-			stream.AddRange(indices.Count > 0 ? indices.Select(i => vertices[i]) : vertices);
+			stream.AddRange(vertices);
 		}
 	}
 }
