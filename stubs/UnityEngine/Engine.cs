@@ -23,7 +23,7 @@ namespace UnityEngine
 		internal static bool loading;
 		private static readonly List<GameObject> builtObjects = new List<GameObject>();
 
-		private static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
 		internal static void Register(GameObject go)
 		{
@@ -50,14 +50,13 @@ namespace UnityEngine
 
 		internal static MethodInfo FindMethod(Type type, string name)
 		{
-			string key = type.FullName + ":" + name;
 			MethodInfo found;
-			if (!methods.TryGetValue(key, out found))
+			if (!methods.TryGetValue((type, name), out found))
 			{
 				for (Type t = type; t != null && found == null; t = t.BaseType)
 					found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
 						.FirstOrDefault(m => m.Name == name);
-				methods[key] = found;
+				methods[(type, name)] = found;
 			}
 			return found;
 		}
@@ -66,18 +65,17 @@ namespace UnityEngine
 		/// Calls the message if the script has it; an exception is logged and the loop goes on, as
 		/// in the engine.
 		/// </summary>
-		internal static object SendMessage(Component target, string message, params object[] args)
+		internal static void SendMessage(Component target, string message, params object[] args)
 		{
 			MethodInfo method = FindMethod(target.GetType(), message);
-			if (method == null || method.GetParameters().Length != args.Length) return null;
+			if (method == null || method.GetParameters().Length != args.Length) return;
 			try
 			{
-				return method.Invoke(target, args);
+				method.Invoke(target, args);
 			}
 			catch (TargetInvocationException e)
 			{
 				Debug.LogException(e.InnerException);
-				return null;
 			}
 		}
 
@@ -169,8 +167,7 @@ namespace UnityEngine
 				if (!b.started && b.awakened && b.isActiveAndEnabled && !b.destroyed)
 				{
 					b.started = true;
-					object result = SendMessage(b, "Start");
-					if (result is IEnumerator) StartCoroutine((MonoBehaviour)b, (IEnumerator)result, null);
+					SendMessage(b, "Start");
 				}
 			foreach (Behaviour b in behaviours)
 				if (b.started && b.isActiveAndEnabled && !b.destroyed) SendMessage(b, "Update");
@@ -187,7 +184,7 @@ namespace UnityEngine
 				}
 			}
 
-			foreach (Camera cam in LiveBehaviours().OfType<Camera>())
+			foreach (Camera cam in behaviours.OfType<Camera>())
 				if (cam.isActiveAndEnabled)
 					foreach (Behaviour b in cam.gameObject.components.OfType<MonoBehaviour>().ToArray())
 						SendMessage(b, "OnPreRender");
