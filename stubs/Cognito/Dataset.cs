@@ -116,16 +116,16 @@ namespace Amazon.CognitoSync.SyncManager
 		/// </summary>
 		public void Synchronize()
 		{
-			Exception failure;
+			bool synced;
 			try
 			{
-				failure = Run();
+				synced = Run();
 			}
-			catch (CloudStoreException e)
+			catch (CloudStoreException)
 			{
-				failure = e.InnerException;
+				synced = false;
 			}
-			if (failure != null)
+			if (!synced)
 			{
 				EventHandler<SyncFailureEvent> handler = OnSyncFailure;
 				if (handler != null) handler(this, new SyncFailureEvent());
@@ -145,12 +145,12 @@ namespace Amazon.CognitoSync.SyncManager
 		}
 
 		/// <summary>
-		/// Null when the sync succeeded, else what failed.
+		/// False when the credentials were cleared or changed, or a conflict was left unresolved.
 		/// </summary>
-		private Exception Run()
+		private bool Run()
 		{
 			string identityId = credentials.GetIdentityId();
-			if (identityId == null) return new InvalidOperationException("The credentials were cleared.");
+			if (identityId == null) return false;
 			CloudStore.Prepare(credentials, identityId);
 			if (syncedIdentityId != identityId)
 			{
@@ -184,7 +184,7 @@ namespace Amazon.CognitoSync.SyncManager
 
 			while (true)
 			{
-				if (credentials.CurrentIdentityId != identityId) return new InvalidOperationException("The credentials were cleared or changed during the sync.");
+				if (credentials.CurrentIdentityId != identityId) return false;
 
 				Dictionary<string, StoredRecord> remote = CloudStore.ReadDataset(identityId, name);
 				List<SyncConflict> conflicts = new List<SyncConflict>();
@@ -207,7 +207,7 @@ namespace Amazon.CognitoSync.SyncManager
 					bool proceed = conflictHandler != null && conflictHandler(this, conflicts);
 					bool left = false;
 					foreach (SyncConflict conflict in conflicts) left |= unresolved.Remove(conflict.Key);
-					if (!proceed || left) return new InvalidOperationException("Conflicts on dataset " + name + " were not resolved.");
+					if (!proceed || left) return false;
 					continue;
 				}
 
@@ -241,7 +241,7 @@ namespace Amazon.CognitoSync.SyncManager
 					else local[record.Key] = new Record(record.Key, record.Value, syncCount, record.IsDeleted, false);
 				}
 				// A change overtaken in the store is pulled again, as a conflict.
-				if (pushed.Count == outgoing.Count) return null;
+				if (pushed.Count == outgoing.Count) return true;
 			}
 		}
 
