@@ -311,7 +311,7 @@ public class DataManager
 
     public short CalcStarsBonusLevel(float score)
     {
-        int used = currentLevel.MaxMoves - this.AddedMoves;
+        int used = currentLevel.MaxMoves + this.AddedMoves;
         if (currentLevel.StarTiers != null)
         {
             for (int i = currentLevel.StarTiers.Length - 1; i >= 0; i--)

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using Zenderio.HappyFarm;
-
 /// <summary>
 /// Empty behaviour; adding it to a scene object changes nothing.
 /// </summary>

@@ -81,11 +81,12 @@ public class IABHandler : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Local changes are pushed to the cloud when the app goes to the background.
+	/// Local changes are pushed to the cloud when the app goes to the background, while the player
+	/// is logged in.
 	/// </summary>
 	void OnApplicationPause(bool pauseStatus)
 	{
-		if (pauseStatus && saveManager.IsInitiated && DataManager.Instance.LocalPrefsCloudIndex > 0) {
+		if (pauseStatus && SA_Singleton<SPFacebook>.instance.IsLoggedIn && saveManager.IsInitiated && DataManager.Instance.LocalPrefsCloudIndex > 0) {
 			saveManager.SaveToDataset();
 		}
 	}

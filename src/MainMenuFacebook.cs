@@ -49,7 +49,8 @@ public class MainMenuFacebook : MonoBehaviour {
 	}
 
 	private void OnInit() {			
-		// Each handler removes itself so it runs at most once per registration.
+		// OnInit and OnUserDataLoaded remove themselves so they run at most once per registration;
+		// OnAuth stays registered for the menu's life, as Connect may log in again.
 		SA_Singleton<SPFacebook>.instance.removeEventListener ("facebook_inited", OnInit);
 		if (SA_Singleton<SPFacebook>.instance.IsLoggedIn) {
 			OnAuth();
@@ -57,8 +58,6 @@ public class MainMenuFacebook : MonoBehaviour {
     }
 
 	private void OnAuth() {
-		SA_Singleton<SPFacebook>.instance.removeEventListener ("authentication_succeeded", OnAuth);
-		
 		if (SA_Singleton<SPFacebook>.instance.IsLoggedIn) {
 			// The access token is passed on to initialize cloud saves after login.
 			string tok = FB.AccessToken;

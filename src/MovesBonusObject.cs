@@ -45,11 +45,13 @@ public class MovesBonusObject : MonoBehaviour
             fromObject.transform.position = startPos;
             yield return null;
         }
-        // The hit is reported before the exit animation, and only to the symbol stored by the last
-        // MoveToTarget call.
+        // The hit is reported before the exit animation, to the handlers of this flight only: the
+        // pooled object drops them so that its next flight does not call them again.
         if(targetHitEvent != null)
         {
-            targetHitEvent.Invoke(symbolController);
+            TargetHit handlers = targetHitEvent;
+            targetHitEvent = null;
+            handlers.Invoke(symbolController);
         }
         anim.SetTrigger("exit");
     }

@@ -74,6 +74,7 @@ public class SaveManager : MonoBehaviour
     private void Init(string authProvider, string accessToken)
     {
         enabled = true;
+        hasSynched = false;
 
         //Make sure your IDENTITY_POOL_ID is not an empty string
         if (string.IsNullOrEmpty(IDENTITY_POOL_ID)){

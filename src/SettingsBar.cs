@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using Zenderio.HappyFarm;
-
 public class SettingsBar : MonoBehaviour
 {
 	[SerializeField] private Image soundOnButton;

@@ -67,4 +67,32 @@ public class CloudTests : Game
 			Environment.SetEnvironmentVariable("CLOUD_SAVE_DIR", null);
 		}
 	}
+
+	[Fact]
+	public void AnotherAccountLoggedInDuringTheRunGetsItsOwnProgress()
+	{
+		const string Kim = "{\"player\": {\"id\": \"p2\", \"name\": \"Kim\"}}";
+		Environment.SetEnvironmentVariable("CLOUD_SAVE_DIR", Path.Combine(Folder, "shared-cloud"));
+		try
+		{
+			using (Game phone = new Game())
+			{
+				phone.Start(1, Kim);
+				phone.Do("click ConnectButton");
+				Upgrades[1].Amount = 3;
+				Data.InvalidateData();
+				phone.Do("pause on");
+			}
+			Start(1, Player);
+			Do("click ConnectButton", "click ConnectPopUpButton");
+			File.WriteAllText(Path.Combine(Folder, "social.json"), Kim);
+			Do("click ConnectButton");
+			Assert.Equal("p2", Data.PlayerData.LocalId);
+			Assert.Equal(3, Upgrades[1].Amount);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("CLOUD_SAVE_DIR", null);
+		}
+	}
 }

@@ -27,6 +27,9 @@ public class DataManagerTests : Fresh
 		// Moves used: 2 or fewer give three stars, more than 8 none.
 		Data.CurrentLevel = Level(("maxMoves", 10), ("starTiers", new float[] { 8, 5, 2 }), ("isSpecialBonus", true));
 		Assert.Equal(new short[] { 3, 2, 0 }, new[] { Data.CalcStarsBonusLevel(8), Data.CalcStarsBonusLevel(5), Data.CalcStarsBonusLevel(1) });
+		// Five bought moves are moves used too: 7 of 15 is one star.
+		Data.AddedMoves = 5;
+		Assert.Equal(1, Data.CalcStarsBonusLevel(8));
 	}
 
 	[Fact]

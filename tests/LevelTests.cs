@@ -71,6 +71,7 @@ public class LevelTests : Game
 		Assert.InRange(level.Stars, 1, 3);
 		Assert.False(Data.PlayerData.Episodes[0].Levels[2].IsLocked);
 		Assert.Contains("sweet", EngineHost.SoundsStarted);
+		Assert.Single(EngineHost.SoundsStarted, s => s == "gameoverpass");
 
 		Do("click NextButton", "wait 1.5");
 		Assert.Equal("Level 3", Text("LevelTitle"));

@@ -66,20 +66,21 @@ public class MapTests : Game
 	[Fact]
 	public void FriendsGiveAndAskLivesShowOnTheMapAndRankOnTheLeaderboard()
 	{
-		Start(1, Social);
+		Start(1, Social.Replace("\"AskFor\"}", "\"AskFor\"}, {\"id\": \"r4\", \"from\": \"f1\", \"to\": \"p1\", \"type\": \"Send\"}"));
 		Do("click ConnectButton");
-		Upgrades[6].Amount = 4;
+		Upgrades[6].Amount = 3;
 		Do("click PlayButton");
 		Assert.Contains("friend picture Anna at Level4", Show());
 
-		// Two gifts with one life missing: one is taken, the other waits; Ben's ask is answered.
+		// Three gifts with two lives missing: two are taken, the third waits; Ben's ask is answered.
 		Do("click MessagesButton", "click RequestsCheckAllToggle", "click AcceptButton");
 		Assert.Equal(5, Upgrades[6].Amount);
 		Assert.True(Active("InviteFriendAcceptMessage"));
 		Assert.Equal(new[] { "Send to f2" }, SPFacebook.SentRequests);
 		string social = File.ReadAllText(Path.Combine(Folder, "social.json"));
 		Assert.DoesNotContain("\"r1\"", social);
-		Assert.Contains("\"r2\"", social);
+		Assert.DoesNotContain("\"r2\"", social);
+		Assert.Contains("\"r4\"", social);
 
 		Do("click MessageOkButton", "click RequestsCloseButton", "click FriendsButton", "type SearchField an", "click FriendToggle", "click SendAskButton");
 		Assert.Equal("AskFor to f1", SPFacebook.SentRequests.Last());

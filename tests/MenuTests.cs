@@ -58,7 +58,13 @@ public class MenuTests : Game
 		Assert.False(SPFacebook.instance.IsLoggedIn);
 		Assert.True(Active("ConnectButton"));
 		Assert.Equal("Connect", Text("ConnectPopUpButtonText"));
+		// Logged out, a pause pushes nothing to the cloud.
+		Data.RemoveLife();
+		Do("pause on", "pause off");
 		Assert.Empty(EngineHost.Errors);
+
+		Do("click ConnectButton");
+		Assert.False(Active("ConnectButton"));
 	}
 
 	[Fact]

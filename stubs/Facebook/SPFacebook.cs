@@ -1,13 +1,14 @@
 // Social login stand-in (SPFacebook plug-in and SDK): login, user and friend data, app requests and pictures, served from the local social data file.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnionAssets.FLE;
 using UnityEngine;
 
 /// <summary>
-/// Every answer comes at once, inside the call: named events through addEventListener, and the
-/// C# events.
+/// Every answer but DeleteRequest's comes at once, inside the call: named events through
+/// addEventListener, and the C# events.
 /// </summary>
 public class SPFacebook : SA_Singleton<SPFacebook>
 {
@@ -175,7 +176,7 @@ public class SPFacebook : SA_Singleton<SPFacebook>
 
 	/// <summary>
 	/// Logged in, removes the request from the file and from AppRequests. The callback is called
-	/// either way, also when no request had that id.
+	/// either way, also when no request had that id, on a later frame as over the network.
 	/// </summary>
 	public void DeleteRequest(string id, Action<FBResult> callback)
 	{
@@ -185,7 +186,13 @@ public class SPFacebook : SA_Singleton<SPFacebook>
 			if (data.Requests.RemoveAll(r => r.Id == id) > 0) data.Save();
 			appRequests.RemoveAll(r => r.Id == id);
 		}
-		if (callback != null) callback(new FBResult());
+		if (callback != null) StartCoroutine(AnswerLater(callback));
+	}
+
+	private IEnumerator AnswerLater(Action<FBResult> callback)
+	{
+		yield return null;
+		callback(new FBResult());
 	}
 
 	/// <summary>
