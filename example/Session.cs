@@ -192,7 +192,10 @@ public class Session
 		return string.Empty;
 	}
 
-	private static T Find<T>() where T : Component
+	/// <summary>
+	/// The first active object's component of that type.
+	/// </summary>
+	public static T Find<T>() where T : Component
 	{
 		return EngineHost.LiveObjects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);
 	}

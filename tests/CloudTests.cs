@@ -60,7 +60,7 @@ public class CloudTests : Game
 			// Still logged in, the phone syncs as it starts.
 			Start();
 			Assert.Contains("The cloud save failed; its local copy was wiped", EngineHost.Errors);
-			Assert.Null(Find<SaveManager>().GetIdentityId());
+			Assert.Null(Session.Find<SaveManager>().GetIdentityId());
 		}
 		finally
 		{

@@ -68,11 +68,6 @@ public class Game : Fresh
 
 	public static int Now { get { return Data.GetCurrentTime(); } }
 
-	public static T Find<T>() where T : Component
-	{
-		return EngineHost.LiveObjects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);
-	}
-
 	public static bool Active(string name) { return GameObject.Find(name) != null; }
 
 	/// <summary>

@@ -114,7 +114,7 @@ public class LevelTests : Game
 		Do("click IntroNextButton");
 		SymbolController cell = Board()[1, 1];
 		Assert.NotNull(cell.Extras);
-		GameController game = Find<GameController>();
+		GameController game = Session.Find<GameController>();
 		cell.IsLocked = true;
 		cell.ExtrasLockObject = game.freezLocksPooler.GetPooledObject();
 		cell.ExtrasLockObject.SetActive(true);

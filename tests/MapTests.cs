@@ -32,11 +32,11 @@ public class MapTests : Game
 		Data.PlayerData.LostLiveTime = Now;
 		Do("click PlayLevelButton");
 		Assert.True(Active("LivesDialog"));
-		Assert.Null(Find<GameController>());
+		Assert.Null(Session.Find<GameController>());
 
 		Upgrades[6].Amount = 1;
 		Do("click LivesCloseButton", "click PlayLevelButton");
-		Assert.NotNull(Find<GameController>());
+		Assert.NotNull(Session.Find<GameController>());
 		Assert.Equal(0, Data.CurrentLevel.Id);
 	}
 

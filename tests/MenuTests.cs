@@ -52,7 +52,7 @@ public class MenuTests : Game
 		Assert.True(SPFacebook.instance.IsLoggedIn);
 		Assert.False(Active("ConnectButton"));
 		Assert.Equal("Disconnect", Text("ConnectPopUpButtonText"));
-		Assert.True(Find<SaveManager>().IsInitiated);
+		Assert.True(Session.Find<SaveManager>().IsInitiated);
 
 		Do("click ConnectPopUpButton");
 		Assert.False(SPFacebook.instance.IsLoggedIn);

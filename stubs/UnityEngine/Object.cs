@@ -287,11 +287,6 @@ namespace UnityEngine
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
 				return null;
 			}
-			if (!gameObject.activeInHierarchy)
-			{
-				Debug.LogError("Coroutine '" + methodName + "' couldn't be started because the game object '" + name + "' is inactive!");
-				return null;
-			}
 			object[] args = method.GetParameters().Length == 0 ? new object[0] : new object[] { value };
 			return Engine.StartCoroutine(this, (IEnumerator)method.Invoke(this, args), methodName);
 		}
