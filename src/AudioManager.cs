@@ -38,6 +38,10 @@ public class AudioManager : MonoBehaviour {
 			if (instance == null)
 			{
 				GameObject music = new GameObject ("AudioManager");
+				// Awake reads the 20 sources, so they are added first.
+				for (int i = 0; i < 20; i++) {
+					music.AddComponent<AudioSource> ();
+				}
 				instance = music.AddComponent<AudioManager> ();		
 				
 			}
@@ -50,7 +54,7 @@ public class AudioManager : MonoBehaviour {
 		// Called before the duplicate check, so the object survives scene loads whether it becomes
 		// the instance or not.
 		DontDestroyOnLoad(gameObject);
-		if (gameObject != instance)
+		if (this != instance)
 		{
 			if (instance == null)
 			{
@@ -59,6 +63,7 @@ public class AudioManager : MonoBehaviour {
 			else
 			{
 				Destroy(gameObject);
+				return;
 			}
 		}
 		audioSources = this.GetComponents<AudioSource> ();

@@ -201,7 +201,6 @@ public class BonusWheel : MonoBehaviour {
 		{
 			DialogBg.SetActive(false);
 		}
-		DialogBg.SetActive(false);
 		
 		Animator anim = GetComponent<Animator>();
 		anim.SetTrigger ("exit");

@@ -505,9 +505,10 @@ public class DataManager
     public void PlayLevel(int episodeId, int levelId, bool saveId)
     {
         EpisodeData episode = episodes[ episodeId ];
-        LevelData levelData = loadLevel(levelId);
+        // Unloaded before the load, as loading the same level again gives the same asset.
         if (currentLevel != null)
             destroyLevel(currentLevel);
+        LevelData levelData = loadLevel(levelId);
 
         if (saveId)
         {

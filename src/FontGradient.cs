@@ -38,7 +38,7 @@ public class FontGradient : BaseMeshEffect
             }
         }
 
-        // For a single-line flat mesh height is zero, and the divide yields NaN or infinity.
+        // For a single-line flat mesh height is zero, and every vertex takes the bottom colour.
         var height = topY - bottomY;
 
         var vertex = new UIVertex();
@@ -47,7 +47,7 @@ public class FontGradient : BaseMeshEffect
             helper.PopulateUIVertex(ref vertex, i);
             // Example: bottomY 0, topY 20, a vertex at y 5 gets 25% of the way from bottomColor to
             // topColor.
-            vertex.color = Color32.Lerp(bottomColor, topColor, (vertex.position.y - bottomY) / height);
+            vertex.color = Color32.Lerp(bottomColor, topColor, height > 0 ? (vertex.position.y - bottomY) / height : 0);
             helper.SetUIVertex(vertex, i);
         }
     }

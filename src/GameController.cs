@@ -509,7 +509,7 @@ public class GameController : MonoBehaviour {
 			lr.SetWidth (width, width);
 		}
 		
-		for( short i=1 ; i <= noCols ; i++ ){
+		for( short i=2 ; i <= noCols ; i++ ){
 			GameObject line = (GameObject)Instantiate(this.gridLinePrefab);
 			line.SetActive(true);
 			LineRenderer lr = line.GetComponent<LineRenderer>();
@@ -770,7 +770,7 @@ public class GameController : MonoBehaviour {
 				if (i == maxElements - 1) {
 					uiElements.remainingMovesText.text = "0";
 				} else {
-					uiElements.remainingMovesText.text = string.Empty + ((DataManager.Instance.MaxMoves) - noItems);
+					uiElements.remainingMovesText.text = string.Empty + ((DataManager.Instance.MaxMoves) - (i + 1));
 				}
 
 				// About one spawn in five waits up to a second, so the effects do not all leave at
@@ -897,7 +897,7 @@ public class GameController : MonoBehaviour {
 		// copied source already counted it.
 		if (symbolExtras > 0) {
 			this.AddExtrasFromFlag(symbolController, crusherExtrasFlags[spriteIndex], playExtraAnimation);
-		} else if( symbolExtras == 0 && col>0&& row>0 && row <=noRows && col <= noCols && currentNumberOfExtras <=DataManager.Instance.CurrentLevel.MaxNoCrushers && UnityEngine.Random.Range(0.0f, 1.0f) <= DataManager.Instance.CurrentLevel.CrusherExtraChance){
+		} else if( symbolExtras == 0 && col>0&& row>0 && row <=noRows && col <= noCols && currentNumberOfExtras <DataManager.Instance.CurrentLevel.MaxNoCrushers && UnityEngine.Random.Range(0.0f, 1.0f) <= DataManager.Instance.CurrentLevel.CrusherExtraChance){
 			this.AddExtrasFromFlag(symbolController, crusherExtrasFlags[spriteIndex],playExtraAnimation);
             currentNumberOfExtras++;
         }
@@ -1681,10 +1681,10 @@ public class GameController : MonoBehaviour {
 
 	/// <summary>
 	/// Blast from one symbol, used by the leftover-move effects. There is no refill, and cleared
-	/// symbols are deactivated at the end. args[1] requests the end dialog afterward.
+	/// symbols are deactivated at the end, with those of other blasts still running, as the list
+	/// is shared. args[1] requests the end dialog afterward.
 	/// </summary>
 	private IEnumerator CheckResultForSymbol(ArrayList args){
-		this.dirtyBoardSymbols.Clear();
 		float pointsScoreOnlyPickup = 1.0f;
 		float scoreCounter = 10.0f;
 		bool delayEffects = true;
@@ -1757,6 +1757,7 @@ public class GameController : MonoBehaviour {
 				this.topScoreMultiplier = 1;
 				this.uiElements.uiSpecialsEffects.CheckCurrentStars (DataManager.Instance.CurrentLevel.IsSpecialBonus);
 				this.ClearDirtyBoardSymbols();
+				this.dirtyBoardSymbols.Clear();
 			}
 		}
 		

@@ -155,7 +155,6 @@ public class GameLogic
                 reverseIndexes[currentItemsPos[spriteIndex]].Add(spriteIndex);
         }
 
-            int foundItems = 0;   // Cate itme-uri indificate momentan sunt in pozitiile ce trebuiesc acoperite si cu ce sprite index
             int commonSpriteIndex = 0; // Al catalea grup are cele mai multe sprite-uri
                        
 
@@ -194,12 +193,11 @@ public class GameLogic
             {
                 if ((int)((Vector3)result[i]).z != RESULT_SYMBOL_SAME)
                 {
-                    // foundItems is one running count shared by all fixed cells. A fixed symbol
-                    // already on the board is skipped while that shared count is below the
-                    // symbol's board count.
+                    // A fixed symbol already on the board is skipped while the board still has
+                    // one of it not yet counted; currentItemsPos is used up per symbol.
                     if (!currentItemsPos.ContainsKey((int)((Vector3)result[i]).z)) // daca nu se gaseste in cele ce erau pe tabla
                         spriteIndexes2Add.Add((int)((Vector3)result[i]).z);
-                    else if (foundItems++ >= currentItemsPos[(int)((Vector3)result[i]).z]) // daca gasesc itemi pe tabla pt acel spriteIndex dar am adaugat deja quantida necesara
+                    else if (currentItemsPos[(int)((Vector3)result[i]).z]-- <= 0) // daca gasesc itemi pe tabla pt acel spriteIndex dar am adaugat deja quantida necesara
                         spriteIndexes2Add.Add((int)((Vector3)result[i]).z);
                     else
                         continue;

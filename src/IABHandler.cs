@@ -31,7 +31,7 @@ public class IABHandler : MonoBehaviour {
 		}
 		Instance = this;
 		DontDestroyOnLoad(gameObject);
-		saveManager.SyncFailAction = () => Debug.LogError("The cloud save failed; its local copy was wiped");
+		saveManager.SyncFailAction = () => Debug.LogError("The cloud save failed");
 		if (!DataManager.Instance.Initialized) {
 			DataManager.Instance.Initialize();
 		}

@@ -103,7 +103,7 @@ public class InviteFriendAcceptDialog : MonoBehaviour {
 	private int noTextures = 0;
 	private void OnProfileImageLoaded(UnionAssets.FLE.CEvent e)
 	{
-		// Counts every callback, including ones without data. Once callbacks outnumber entries,
+		// Counts every callback, including ones without data. Once there is one for each entry,
 		// the loader is destroyed and the count restarts.
 		noTextures++;
 
@@ -125,7 +125,7 @@ public class InviteFriendAcceptDialog : MonoBehaviour {
 					entry.SetImage(texture);
 				}
 
-				if (noTextures > gameObjectsRequests.Count)
+				if (noTextures >= gameObjectsRequests.Count)
 				{
 					Destroy(textureLoader);
 					noTextures = 0;

@@ -122,9 +122,7 @@ public class LeaderBoardDialog : MonoBehaviour  {
 		if ((requestGameObjs != null) && (requestGameObjs.ContainsKey(friendId)))
 		{
 			LeaderBoardEntry entryScript = requestGameObjs[friendId];
-			if (friendId == SA_Singleton<SPFacebook>.instance.UserId) {
-				entryScript.SetImage (image);
-			}
+			entryScript.SetImage (image);
 		}
 	}
 

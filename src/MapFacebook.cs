@@ -151,15 +151,16 @@ public class MapFacebook : MonoBehaviour {
 				if (info.CurrentLevelDataInfo != null) {
 					onUserLevelLoaded(info, info.CurrentLevelDataInfo);
 				} else {
-					// Handlers are attached before QueryLevelAsFriend so its result is not missed.
+					// The handler is attached before QueryLevelAsFriend so its result is not missed.
 					info.OnCurrentLevelEvent += onUserLevelLoaded;
-					info.OnProfilePictureEvent += onUserImageLoaded;
 					info.QueryLevelAsFriend(false);
 				}
 				if (info.GetProfileImage(FacebookProfileImageSize.normal) != null)
 				{
 					onUserImageLoaded(info,info.GetProfileImage(FacebookProfileImageSize.normal));
 				} else {
+					// Likewise before LoadProfileImage, whether the level was cached or not.
+					info.OnProfilePictureEvent += onUserImageLoaded;
 					info.LoadProfileImage(FacebookProfileImageSize.normal, true);
 				}
 				

@@ -17,6 +17,7 @@ public class NotificationsHandler : MonoBehaviour
 		else
 		{
 			Destroy(gameObject);
+			return;
 		}
 
 		if(Application.platform == RuntimePlatform.Android)

@@ -233,8 +233,11 @@ public class SaveManager : MonoBehaviour
 
     void HandleSyncFailure(object sender, SyncFailureEvent e)
     {
-        // Any sync failure wipes credentials and local data, so the next sign-in starts fresh.
-        Clear ();
+        // A failure before this sign-in has synced once wipes credentials and local data, so the
+        // next sign-in starts fresh. A later one, such as a lost connection, keeps both, and the
+        // next sync pushes what is still local.
+        if (!hasSynched)
+            Clear ();
 
         if (SyncFailAction != null)
             SyncFailAction.Invoke ();

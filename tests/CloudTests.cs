@@ -37,6 +37,13 @@ public class CloudTests : Game
 			Do("click ConnectButton");
 			Upgrades[1].Amount = 3;
 			Data.InvalidateData();
+			// A lost connection fails that push; the local copy is kept and the next push goes through.
+			File.WriteAllText(cloud + "-file", "not a folder");
+			Environment.SetEnvironmentVariable("CLOUD_SAVE_DIR", cloud + "-file");
+			Do("pause on", "pause off");
+			Assert.Contains("The cloud save failed", EngineHost.Errors);
+			Environment.SetEnvironmentVariable("CLOUD_SAVE_DIR", cloud);
+			Data.InvalidateData();
 			Do("pause on", "pause off");
 
 			using (Game phone = new Game())
@@ -55,11 +62,10 @@ public class CloudTests : Game
 				Assert.Equal("from the other device", OtherDevice().GetAll()["00000"]);
 			}
 
-			File.WriteAllText(cloud + "-file", "not a folder");
 			Environment.SetEnvironmentVariable("CLOUD_SAVE_DIR", cloud + "-file");
 			// Still logged in, the phone syncs as it starts.
 			Start();
-			Assert.Contains("The cloud save failed; its local copy was wiped", EngineHost.Errors);
+			Assert.Contains("The cloud save failed", EngineHost.Errors);
 			Assert.Null(Session.Find<SaveManager>().GetIdentityId());
 		}
 		finally

@@ -72,6 +72,8 @@ public class LevelTests : Game
 		Assert.False(Data.PlayerData.Episodes[0].Levels[2].IsLocked);
 		Assert.Contains("sweet", EngineHost.SoundsStarted);
 		Assert.Single(EngineHost.SoundsStarted, s => s == "gameoverpass");
+		// Every cell a leftover move cleared is gone, also where two blasts overlapped.
+		Assert.DoesNotContain(EngineHost.LiveObjects, o => o.activeInHierarchy && o.GetComponent<SymbolController>() != null && !o.GetComponent<SymbolController>().Renderer.enabled);
 
 		Do("click NextButton", "wait 1.5");
 		Assert.Equal("Level 3", Text("LevelTitle"));
@@ -81,27 +83,27 @@ public class LevelTests : Game
 	[Fact]
 	public void ALockBlocksItsRowAndColumnAMatchFreesItAndNewOnesComeWithTheRefill()
 	{
-		Start(3);
+		Start(79);
 		PlayLevel(26);
 		Do("click IntroNextButton");
-		Assert.Equal(new[] { "1:4" }, Cells(s => s.IsLocked));
+		Assert.Equal(new[] { "6:5" }, Cells(s => s.IsLocked));
 		string before = Rows();
-		Do("drag 1 1 right", "wait 1", "drag 2 4 up", "wait 1");
+		Do("drag 6 1 right", "wait 1", "drag 1 5 up", "wait 1");
 		Assert.Equal(before, Rows());
 		Assert.Equal("41", Text("MovesLeft"));
 
-		Do("drag 3 1 right 3", "drag 1 3 up 2", "wait 4");
-		Assert.Equal(new[] { "3:3" }, Cells(s => s.IsLocked));
+		Do("drag 5 1 right 1", "wait 4");
+		Assert.Equal(new[] { "1:1" }, Cells(s => s.IsLocked));
 	}
 
 	[Fact]
 	public void ACrusherInAPatternClearsMoreCellsInAChain()
 	{
-		Start(11);
+		Start(30);
 		PlayLevel(60);
 		Do("click IntroNextButton");
 		Assert.NotEmpty(Cells(s => s.HasCrusherExtras()));
-		Do("drag 1 1 up 1", "drag 6 1 right 4", "wait 10");
+		Do("drag 2 1 right 2", "drag 3 1 right 1", "wait 10");
 		Assert.True(int.Parse(Text("CurrentScore")) > 40);
 		Assert.True(EngineHost.SoundsStarted.Count(s => s == "electricity" || s == "laser") >= 3);
 	}

@@ -69,8 +69,12 @@ public class MapTests : Game
 		Start(1, Social.Replace("\"AskFor\"}", "\"AskFor\"}, {\"id\": \"r4\", \"from\": \"f1\", \"to\": \"p1\", \"type\": \"Send\"}"));
 		Do("click ConnectButton");
 		Upgrades[6].Amount = 3;
+		// Anna's level is known before the map opens, her picture is not.
+		SPFacebook.instance.friends["f1"].QueryLevelAsFriend(false);
 		Do("click PlayButton");
-		Assert.Contains("friend picture Anna at Level4", Show());
+		string map = Show();
+		Assert.Contains("friend picture Anna at Level4", map);
+		Assert.Contains("friend picture Ben at Level2", map);
 
 		// Three gifts with two lives missing: two are taken, the third waits; Ben's ask is answered.
 		Do("click MessagesButton", "click RequestsCheckAllToggle", "click AcceptButton");
@@ -88,6 +92,10 @@ public class MapTests : Game
 		Do("click LeaderBoardButton");
 		Assert.Equal("Anna Ben Pat", string.Join(" ", EngineHost.LiveObjects.Where(o => o.activeInHierarchy && o.GetComponent<LeaderBoardEntry>() != null)
 			.OrderBy(o => ChildText(o, "EntryPosition")).Select(o => ChildText(o, "EntryName"))));
+		// A friend's picture that arrives after the entries were built is shown too.
+		EngineHost.LiveObjects.First(o => o.name == "LeaderBoardDialog").GetComponent<LeaderBoardDialog>().SetImage("f1", new Texture2D(50, 50) { name = "late" });
+		GameObject anna = EngineHost.LiveObjects.First(o => o.activeInHierarchy && o.GetComponent<LeaderBoardEntry>() != null && ChildText(o, "EntryName") == "Anna");
+		Assert.Equal("late", anna.transform.Cast<Transform>().Single(t => t.name == "EntryPicture").GetComponent<Image>().sprite.name);
 		Assert.Empty(EngineHost.Errors);
 	}
 

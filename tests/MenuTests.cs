@@ -102,6 +102,10 @@ public class MenuTests : Game
 	[Fact]
 	public void EachClipHasItsSourceAndTheSettingsAreCheckedWhenASoundStarts()
 	{
+		// With none in the scene, the first use makes one, with its sources.
+		AudioManager.Instance.PlayButtonClick();
+		Assert.Equal("clickmenu", EngineHost.SoundsStarted.Last());
+
 		Start();
 		Assert.Equal("musicmenuormap musicinplay clickmenu electricity gameoverfail gameoverpass help5moves helpboyeats helpchange2 newitemsaddedongrid"
 			+ " sequenceremoved laser sweet tasty delicious Mmmmm sugarsweet candycane bomb chiocholatewheelanywin",
