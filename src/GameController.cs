@@ -316,8 +316,7 @@ public class GameController : MonoBehaviour {
 			this.crusherEffectsLinesPooler[i] = new NewObjectPoolerScript (this.gameObject, arcLineObject[i], 0, 0, false);
 		}
 
-		SpriteRenderer renderer = uiElements.scoreLevelBar.GetComponent<SpriteRenderer>();
-		uiElements.scoreLevelMaterial = renderer.material;
+		uiElements.scoreLevelMaterial = uiElements.scoreLevelBar.GetComponent<SpriteRenderer>().material;
         
         
 		// Cell (0,0) of the bordered grid, placed so the inner cells are centred on this object.
@@ -495,7 +494,7 @@ public class GameController : MonoBehaviour {
 		// create the lines for the grid
 		float width = 0.04f;
 		for( short i=2 ; i <= noRows ; i++ ){
-			GameObject line = (GameObject)Instantiate(this.gridLinePrefab);
+			GameObject line = Instantiate(this.gridLinePrefab);
 			line.SetActive(true);
 			LineRenderer lr = line.GetComponent<LineRenderer>();
 			Vector3 startPosition = GetSymbolPosition( i, 0);
@@ -510,7 +509,7 @@ public class GameController : MonoBehaviour {
 		}
 		
 		for( short i=2 ; i <= noCols ; i++ ){
-			GameObject line = (GameObject)Instantiate(this.gridLinePrefab);
+			GameObject line = Instantiate(this.gridLinePrefab);
 			line.SetActive(true);
 			LineRenderer lr = line.GetComponent<LineRenderer>();
 			Vector3 startPosition = GetSymbolPosition( 0, i);
@@ -559,10 +558,10 @@ public class GameController : MonoBehaviour {
 	/// the counts carry over to later placement rules.
 	/// </summary>
 	private void MapRandomElements(Dictionary<string, int> index2Extras,Dictionary<string, int> index2Lock){
-        ArrayList tempIndexList = new ArrayList();
+        ArrayList lockIndexList = new ArrayList();
 		ArrayList extraIndexList = new ArrayList();
 		for (int i = 1; i <= (noRows * noCols); i++) {
-			tempIndexList.Add(i);
+			lockIndexList.Add(i);
 			if (UnityEngine.Random.Range (0.0f, 1.0f) <= DataManager.Instance.CurrentLevel.CrusherExtraChance) {
 				extraIndexList.Add (i);
 			}
@@ -588,13 +587,13 @@ public class GameController : MonoBehaviour {
 		
 		// At most MaxNoLocks attempts are made. A failed LockChance roll still uses an attempt, so
 		// fewer locks than the maximum can be placed.
-		for (int i = 0; currentNumberOfLocks < DataManager.Instance.CurrentLevel.MaxNoLocks && (i < DataManager.Instance.CurrentLevel.MaxNoLocks && tempIndexList.Count > 0); i++) {
+		for (int i = 0; currentNumberOfLocks < DataManager.Instance.CurrentLevel.MaxNoLocks && (i < DataManager.Instance.CurrentLevel.MaxNoLocks && lockIndexList.Count > 0); i++) {
 			if (UnityEngine.Random.Range (0.0f, 1.0f) <= DataManager.Instance.CurrentLevel.LockChance) {
-				int listIndex = UnityEngine.Random.Range (0, tempIndexList.Count);
+				int listIndex = UnityEngine.Random.Range (0, lockIndexList.Count);
 				
-				int index = (int)tempIndexList[listIndex];
+				int index = (int)lockIndexList[listIndex];
 				
-				tempIndexList.RemoveAt(listIndex);
+				lockIndexList.RemoveAt(listIndex);
 				int row = (int) Mathf.Ceil((float)index/(float)noCols);
 				int col = index%noCols;
 				col = (col == 0)?noCols:col;
@@ -606,11 +605,10 @@ public class GameController : MonoBehaviour {
 	}
 	/// <summary>
 	/// Generates new target patterns for every active set, and the refill sprites that go with
-	/// them, into the generatedResult field. The local generatedResult holds only the pattern to
-	/// display for one set.
+	/// them, into the generatedResult field. setPattern holds only the pattern to display for one set.
 	/// </summary>
 	private void FindResult(SymbolController[][] currentBoard, out Dictionary<string,int> boardItems2Add, bool updateResultsGrid=true){
-		ArrayList generatedResult = null;
+		ArrayList setPattern = null;
 		boardItems2Add = null;
 		boardItems2Add = new Dictionary<string, int> ();
 		foreach (int setIndex in this.setIndexes) {
@@ -630,7 +628,7 @@ public class GameController : MonoBehaviour {
 			}
 
 			if (nextSet >= 0) {
-				GameLogic.Instance.FindResult (currentBoard, out generatedResult, boardItems2Add, this.generatedResult, nextSet, updateResults);
+				GameLogic.Instance.FindResult (currentBoard, out setPattern, boardItems2Add, this.generatedResult, nextSet, updateResults);
 			}
 
 			if (updateResultsGrid) {
@@ -650,10 +648,10 @@ public class GameController : MonoBehaviour {
 				} else {
 					// Decremented again when EnableResultsDelaid finishes revealing this panel.
 					processedResultsElements++;//meaning that the object sholudn't be added in future
-					if (generatedResult != null){
+					if (setPattern != null){
 						ArrayList extraArgs = new ArrayList ();
 						extraArgs.Add (resultsCenterGameObj [setIndex]);
-						extraArgs.Add (generatedResult);				
+						extraArgs.Add (setPattern);				
 						StartCoroutine ("EnableResultsDelaid", extraArgs);
 					}
 				}
@@ -722,8 +720,8 @@ public class GameController : MonoBehaviour {
 		} else {
 			for (int i = 0; i < maxElements; i++) {
 				// create the fly affect - update the remaining moves
-				int rowIndexF;
-				int colIndexF;
+				int targetRow;
+				int targetCol;
 				
 				if (boardItemsList.Count > 0) {
 					int listIndex = UnityEngine.Random.Range (0, boardItemsList.Count);
@@ -731,15 +729,15 @@ public class GameController : MonoBehaviour {
 					int index = (int)boardItemsList [listIndex];
 					
 					boardItemsList.RemoveAt (listIndex);
-					rowIndexF = (int)Mathf.Ceil ((float)index / (float)noCols);
-					colIndexF = index % noCols;
-					colIndexF = (colIndexF == 0) ? noCols : colIndexF;
+					targetRow = (int)Mathf.Ceil ((float)index / (float)noCols);
+					targetCol = index % noCols;
+					targetCol = (targetCol == 0) ? noCols : targetCol;
 				} else {
-					rowIndexF = UnityEngine.Random.Range (1, noRows + 1);
-					colIndexF = UnityEngine.Random.Range (1, noCols + 1);
+					targetRow = UnityEngine.Random.Range (1, noRows + 1);
+					targetCol = UnityEngine.Random.Range (1, noCols + 1);
 				}
 				
-				Vector3 endPosition= this.GetSymbolPosition(rowIndexF, colIndexF);
+				Vector3 endPosition= this.GetSymbolPosition(targetRow, targetCol);
 				
 				GameObject newObject = moveBonusEffectPooler.GetPooledObject ();
 				newObject.SetActive (true);
@@ -763,7 +761,7 @@ public class GameController : MonoBehaviour {
 				};
 				Vector3 startPosition = uiElements.remainingMovesText.transform.position;
 				startPosition.z = endPosition.z;
-				movesBonusScript.MoveToTarget (startPosition, endPosition, UnityEngine.Random.Range (1.0f, 4.0f), gameSymbols [rowIndexF] [colIndexF]);
+				movesBonusScript.MoveToTarget (startPosition, endPosition, UnityEngine.Random.Range (1.0f, 4.0f), gameSymbols [targetRow] [targetCol]);
 				
 				
 				// just get the last score and put it as our remaining
@@ -783,11 +781,10 @@ public class GameController : MonoBehaviour {
 	}
 
 	public void CheckEffectsForSymbol(SymbolController sController, bool showDialog){
-		string methodName = "CheckResultForSymbol";
 		ArrayList args = new ArrayList ();
 		args.Add (sController);
 		args.Add (showDialog);
-		StartCoroutine (methodName, args);
+		StartCoroutine ("CheckResultForSymbol", args);
 	}
 
 	public void ShowGameDialogDelaid () {
@@ -811,15 +808,15 @@ public class GameController : MonoBehaviour {
 		GameObject parentObject = (GameObject)args [0];
 		ArrayList result = (ArrayList)args [1];
 
-		// Each Vector3 packs x = column, y = row, z = sprite index. The z value -100 stands for
-		// the shared "same" sprite.
+		// Each Vector3 packs x = column, y = row, z = sprite index. The z value
+		// GameLogic.RESULT_SYMBOL_SAME stands for the shared "same" sprite.
 		foreach (Vector3 resultCoords in result) {
 			int row = (int)resultCoords.y;
 			int col = (int)resultCoords.x;
 			int symbolIndex = (int)resultCoords.z;
 			GameObject pooledSymbolResult = resultSymbolsPooler.GetPooledObject();
 			pooledSymbolResult.transform.SetParent(parentObject.transform,false);
-			if( symbolIndex == -100 ){
+			if( symbolIndex == GameLogic.RESULT_SYMBOL_SAME ){
 				pooledSymbolResult.GetComponent<Image>().sprite = resultSpriteSame;
 			}else{
 				pooledSymbolResult.GetComponent<Image>().sprite = resultSprites[symbolIndex];
@@ -851,8 +848,7 @@ public class GameController : MonoBehaviour {
                     this.startGameGridPosition.y + (row)*gameSymbolRender.bounds.size.y,
                    this.startGameObjectPosition.z);
 	    if( sprite != null ){
-		SpriteRenderer renderSprite = newSpriteGameObject.GetComponent<SpriteRenderer>();
-		renderSprite.sprite = sprite;
+		newSpriteGameObject.GetComponent<SpriteRenderer>().sprite = sprite;
 	    }
 	    if( rotation != 0 ){
 		newSpriteGameObject.transform.Rotate(Vector3.forward, rotation);
@@ -917,9 +913,7 @@ public class GameController : MonoBehaviour {
 
 		gameSymbols [row] [col].ExtrasLockObject = extraObj;
         
-		Vector3 position = GetSymbolPosition (row, col);
-		
-		extraObj.transform.position = position;
+		extraObj.transform.position = GetSymbolPosition (row, col);
 		extraObj.SetActive (true);
 		Animator animator= extraObj.GetComponent<Animator> ();
 		animator.SetTrigger ("enter");
@@ -1003,7 +997,7 @@ public class GameController : MonoBehaviour {
 				} else if (myTouch.phase == TouchPhase.Moved) {
 					
 					// Movement is measured per frame in world units, not from the touch start.
-					Vector2 moved = mCamera.ScreenToWorldPoint ((Vector3)myTouch.position);
+					Vector2 moved = mCamera.ScreenToWorldPoint (myTouch.position);
 					leftFingerMovedBy = moved - leftFingerPos;
 					leftFingerPos = moved;
 					slideMagnitudeX = leftFingerMovedBy.x;
@@ -1031,7 +1025,7 @@ public class GameController : MonoBehaviour {
 					this.updateLevelObjects (slideMagnitudeX, slideMagnitudeY, this.blockMovement);
 					
 				} else if (myTouch.phase == TouchPhase.Stationary) {//stopped
-					leftFingerPos = (Vector2)mCamera.ScreenToWorldPoint ((Vector3)myTouch.position);
+					leftFingerPos = mCamera.ScreenToWorldPoint (myTouch.position);
 					slideMagnitudeX = 0.0f;
 					slideMagnitudeY = 0.0f;
 					
@@ -1104,9 +1098,9 @@ public class GameController : MonoBehaviour {
 		if ((clickedOn || Input.GetMouseButtonUp (0)) && !this.stallMovement && !this.gameOver) {
 		
 			// The release frame is still handled even though clickedOn is already false.
-			Vector3 tmpWV = Camera.main.ScreenToWorldPoint( new Vector3(Input.mousePosition.x, Input.mousePosition.y, 0));
-			Vector2 touchPos2 = new Vector2(tmpWV.x, tmpWV.y);
-			Collider2D coll = Physics2D.OverlapPoint(touchPos2);
+			Vector3 mouseWorldPosition = Camera.main.ScreenToWorldPoint( new Vector3(Input.mousePosition.x, Input.mousePosition.y, 0));
+			Vector2 mousePos = new Vector2(mouseWorldPosition.x, mouseWorldPosition.y);
+			Collider2D coll = Physics2D.OverlapPoint(mousePos);
 			if( coll!=null && CheckDoSwap(Input.GetMouseButtonUp(0),coll) ){
 				return;
 			}
@@ -1408,7 +1402,7 @@ public class GameController : MonoBehaviour {
 			if (!this.isSnapping) {
 				this.isSnapping = true;
 				if (horizontalScroll) {
-					this.snapStartPosition = gameSymbols [(int)selectedRow] [1].gameObject.transform.position;
+					this.snapStartPosition = gameSymbols [selectedRow] [1].gameObject.transform.position;
 				if (gameSymbols [selectedRow] [1].gameObject.transform.position.x < startGameObjectPosition.x - gameSymbolRender.bounds.size.x / 2.0f) {
 						this.snapDirection = SnapDirection.LEFT;
 						this.targetPosition = new Vector3 (startGameObjectPosition.x - gameSymbolRender.bounds.size.x, snapStartPosition.y , snapStartPosition.z);
@@ -1424,7 +1418,7 @@ public class GameController : MonoBehaviour {
 						}
 					}
 				} else if (verticalScroll) {
-					this.snapStartPosition = gameSymbols [1] [(int)selectedCol].gameObject.transform.position;
+					this.snapStartPosition = gameSymbols [1] [selectedCol].gameObject.transform.position;
 				if (gameSymbols [1] [selectedCol].gameObject.transform.position.y < startGameObjectPosition.y - gameSymbolRender.bounds.size.y / 2.0f) {
 						this.snapDirection = SnapDirection.DOWN;
 						this.targetPosition = new Vector3 (snapStartPosition.x, startGameObjectPosition.y - gameSymbolRender.bounds.size.y, startGameObjectPosition.z);
@@ -1593,7 +1587,7 @@ public class GameController : MonoBehaviour {
 				// and sound. A bomb crusher waits 1.2 s for its effect first.
 				if( currentItem.parentItem != null && currentItem.currentItem.HasCrusherExtras()){
 					if(currentItem.currentItem.isBombCrusher()){
-						GameObject bombEffectObj =(GameObject)Instantiate(bombEffectObject,currentItem.currentItem.transform.position,Quaternion.identity);
+						GameObject bombEffectObj =Instantiate(bombEffectObject,currentItem.currentItem.transform.position,Quaternion.identity);
 						bombEffectObj.SetActive(true);
 						AudioManager.Instance.PlayBomb();
 						yield return new WaitForSeconds(1.2f);
@@ -1708,7 +1702,7 @@ public class GameController : MonoBehaviour {
 					ArrayList relatedItems = currentItem.relatedItems;
 					if (currentItem.parentItem != null && currentItem.currentItem.HasCrusherExtras ()) {
 						if (currentItem.currentItem.isBombCrusher ()) {
-							GameObject bombEffectObj = (GameObject)Instantiate (bombEffectObject, currentItem.currentItem.transform.position, Quaternion.identity);
+							GameObject bombEffectObj = Instantiate (bombEffectObject, currentItem.currentItem.transform.position, Quaternion.identity);
 							bombEffectObj.SetActive (true);
 							yield return new WaitForSeconds (1.2f);
 						}
@@ -1984,8 +1978,7 @@ public class GameController : MonoBehaviour {
 						for (short i = (short)startIndex; i <= noRows; i++) {
 							GameObject gameObj = this.gameSymbols [i] [key].gameObject;
 							Vector3 pos = gameObj.transform.position;
-							float newPos = pos.y + slideVelocity;
-							pos.y = newPos;
+							pos.y += slideVelocity;
 							gameObj.transform.position = pos;
 							if (this.gameSymbols [i] [key].ExtrasLockObject != null) {
 								// Lock objects are not parented and have to be moved by hand.
@@ -2012,7 +2005,7 @@ public class GameController : MonoBehaviour {
 						// Reindexed before the new symbol is created, because CreateSymbol
 						// overwrites [noRows][key].
 						gameSymbols [i] [key] = gameSymbols [i + 1] [key];
-						gameSymbols [i] [key].Row = (short)i;
+						gameSymbols [i] [key].Row = i;
 					}
 					
 					if (this.generatedResult.Count > 0) {
@@ -2040,8 +2033,7 @@ public class GameController : MonoBehaviour {
 						for (short i = (short)startIndex; i <= noRows; i++) {
 							GameObject gameObj = this.gameSymbols [ i ][ key ].gameObject;
 							Vector3 pos = gameObj.transform.position;
-							float newPos = pos.y + slideVelocity;
-							pos.y = newPos;
+							pos.y += slideVelocity;
 							gameObj.transform.position = pos;
 							if( this.gameSymbols [i][key].ExtrasLockObject != null ){
 								this.gameSymbols [i][key].ExtrasLockObject.transform.position = pos;
@@ -2122,14 +2114,14 @@ public class GameController : MonoBehaviour {
 			this.gameSymbols [0][i].Col=i;
 			// check the bottom outer side
 			this.gameSymbols [this.noRows+1][i].CopyFrom(this.gameSymbols [1][i],this.freezLocksPooler,this.extrasSymbolsPooler, this);
-			this.gameSymbols [this.noRows+1][i].Row=(short)(this.noRows+1);
+			this.gameSymbols [this.noRows+1][i].Row=this.noRows+1;
 			this.gameSymbols [this.noRows+1][i].Col=i;
 		}
 		for (short i = 1; i <= this.noRows ; i++) {
 			// check the right outer side
 			this.gameSymbols [i][noCols+1].CopyFrom(this.gameSymbols [i][1],this.freezLocksPooler,this.extrasSymbolsPooler, this);
 			this.gameSymbols [i][noCols+1].Row=i;
-			this.gameSymbols [i][noCols+1].Col=(short)(this.noCols+1);
+			this.gameSymbols [i][noCols+1].Col=this.noCols+1;
 			// check the left outer side
 			this.gameSymbols [i][0].CopyFrom(this.gameSymbols [i][this.noCols],this.freezLocksPooler,this.extrasSymbolsPooler, this);
 			this.gameSymbols [i][0].Row=i;
@@ -2185,16 +2177,16 @@ public class GameController : MonoBehaviour {
 		if (this.stallMovement) {
 			return false;
 		} else {
-			ArrayList generatedResult = null;
+			ArrayList setPattern = null;
 			ArrayList boardItemsList;
 			Dictionary<int,int> boardItemsList2Index;
 			GameLogic.Instance.GetCurrentItemsDictionary (this.gameSymbols, out boardItemsList2Index, out boardItemsList);
 			int firstIndex = GameLogic.Instance.getFirstKey ();
 			this.uiElements.uiSpecialsEffects.PlayEatAnimation (resultsCenterGameObj [firstIndex].transform);
-			GameLogic.Instance.FindResultType (out generatedResult, firstIndex, boardItemsList, boardItemsList2Index);
+			GameLogic.Instance.FindResultType (out setPattern, firstIndex, boardItemsList, boardItemsList2Index);
 			ArrayList extraArgs = new ArrayList ();
 			extraArgs.Add (resultsCenterGameObj [firstIndex]);
-			extraArgs.Add (generatedResult);
+			extraArgs.Add (setPattern);
 			
 			foreach (Transform child in resultsCenterGameObj[firstIndex].transform) {
 				if (child.gameObject.activeInHierarchy) {
@@ -2218,7 +2210,7 @@ public class GameController : MonoBehaviour {
 			this.processedResultsElements++;//meaning that the object sholudn't be added in future
 			
 			// Skipping pays 10 points per symbol in the skipped pattern.
-			DataManager.Instance.CurrentScore += (generatedResult.Count * 10);
+			DataManager.Instance.CurrentScore += (setPattern.Count * 10);
 			this.uiElements.scoreText.text = string.Empty + DataManager.Instance.CurrentScore;
 			this.uiElements.uiSpecialsEffects.CheckCurrentStars (false);
 			StopCoroutine ("EnableResultsDelaid");
@@ -2295,7 +2287,7 @@ public class GameController : MonoBehaviour {
 				this.StartCoroutine("AddBonusAnimation", new ArrayList(){symbolController.Renderer, this.bombSprite});
 				symbolController.IsBomb =true;
 				// Bombs also carry crusher bit 7.
-				symbolController.SetBit( 7);
+				symbolController.SetBit(SymbolController.BOMB_CRUSHER_INDEX);
 				return true;
 				
 			}
@@ -2439,23 +2431,23 @@ public class GameController : MonoBehaviour {
 			if(diffLocks > 1){
 			int locksToAdd = UnityEngine.Random.Range(1,diffLocks);
 			if( locksToAdd > 0 ){
-				ArrayList tempIndexList = new ArrayList();
+				ArrayList unlockedSymbols = new ArrayList();
 				for (short i = 1; i <= this.noRows; i++) {
 					for (short j = 1; j <= this.noCols; j++) {
 						if( gameSymbols[i][j].IsLocked){
 							continue;
 						}
-						tempIndexList.Add(gameSymbols[i][j]);
+						unlockedSymbols.Add(gameSymbols[i][j]);
 					}
 				}
 				// locked rises on every attempt, so a failed LockChance roll still counts. Only
 				// unlocked inner cells can be picked.
-				for (int trys = 0, locked = 0; locked < locksToAdd && (trys < locksToAdd && tempIndexList.Count > 0); trys++,locked++) {
+				for (int trys = 0, locked = 0; locked < locksToAdd && (trys < locksToAdd && unlockedSymbols.Count > 0); trys++,locked++) {
 					if (UnityEngine.Random.Range (0.0f, 1.0f) <= DataManager.Instance.CurrentLevel.LockChance) {
-						int listIndex = UnityEngine.Random.Range (0, tempIndexList.Count);
+						int listIndex = UnityEngine.Random.Range (0, unlockedSymbols.Count);
 						
-						SymbolController symbolController = (SymbolController)tempIndexList [listIndex];
-						tempIndexList.RemoveAt (listIndex);
+						SymbolController symbolController = (SymbolController)unlockedSymbols [listIndex];
+						unlockedSymbols.RemoveAt (listIndex);
 						this.currentNumberOfLocks++;
 						AddLockFlag(symbolController.Row, symbolController.Col);
 					}
@@ -2475,9 +2467,8 @@ public class GameController : MonoBehaviour {
 		Sprite sprite = (Sprite)args [1];
 		Vector3 position = spriteRenderer.transform.position;
 		
-		GameObject newSpriteGameObject = (GameObject)Instantiate (addBonusExtraEffectPrefab, position, Quaternion.identity);
-		SpriteRenderer bonusRend = newSpriteGameObject.GetComponent<SpriteRenderer>();
-		bonusRend.sprite = sprite;
+		GameObject newSpriteGameObject = Instantiate (addBonusExtraEffectPrefab, position, Quaternion.identity);
+		newSpriteGameObject.GetComponent<SpriteRenderer>().sprite = sprite;
 		newSpriteGameObject.SetActive (true);
 		yield return new WaitForSeconds (1);
 		stallMovement =false;
@@ -2497,7 +2488,7 @@ public class GameController : MonoBehaviour {
 		if( this.selectedRow == 1 ){
 			for (short i = 1; i <= this.noCols; i++) {
 				this.gameSymbols [this.noRows+1] [i].CopyFrom (this.gameSymbols [selectedRow] [i],this.freezLocksPooler,this.extrasSymbolsPooler, this);
-				this.gameSymbols [this.noRows+1]  [i].Row = (short)(this.noRows + 1);
+				this.gameSymbols [this.noRows+1]  [i].Row = this.noRows + 1;
 				this.gameSymbols [this.noRows+1]  [i].Col = i;
 			}
 		}else if( this.selectedRow == this.noRows  ){
@@ -2514,7 +2505,7 @@ public class GameController : MonoBehaviour {
 			for (short i = 1; i <= this.noRows; i++) {
 				this.gameSymbols [i] [noCols + 1].CopyFrom (this.gameSymbols [i][selectedCol],this.freezLocksPooler,this.extrasSymbolsPooler, this);
 				this.gameSymbols [i]  [noCols+1].Row = i;
-				this.gameSymbols [i]  [noCols+1].Col = (short)(noCols + 1);
+				this.gameSymbols [i]  [noCols+1].Col = noCols + 1;
 			}
 		}else if( this.selectedCol == this.noCols  ){
 			for (short i = 1; i <= this.noRows; i++) {
@@ -2537,7 +2528,7 @@ public class GameController : MonoBehaviour {
 		
 		for (int i = noCols+1; i > 0; i--) {
 			this.gameSymbols [this.selectedRow] [i] = this.gameSymbols [this.selectedRow] [i - 1];
-			this.gameSymbols [this.selectedRow] [i].Col = (short)i;
+			this.gameSymbols [this.selectedRow] [i].Col = i;
 		}
 
 		this.gameSymbols [this.selectedRow] [0] = symbolController;
@@ -2560,7 +2551,7 @@ public class GameController : MonoBehaviour {
 		
 		for (int i = 0; i < noCols+1; i++) {
 			this.gameSymbols [this.selectedRow] [i] = this.gameSymbols [this.selectedRow] [i + 1];
-			this.gameSymbols [this.selectedRow] [i].Col = (short)i;
+			this.gameSymbols [this.selectedRow] [i].Col = i;
 		}
 		
 		this.gameSymbols [this.selectedRow] [noCols+1] = symbolController;
@@ -2649,8 +2640,7 @@ public class GameController : MonoBehaviour {
 					
 					GameObject gameObj = this.gameSymbols [this.selectedRow] [i].gameObject;
 					Vector3 pos = gameObj.transform.position;
-					float newP = pos.x+slideMagnitudeX;
-					pos.x=newP;
+					pos.x+=slideMagnitudeX;
 					
 					gameObj.transform.position = pos;
 				}
@@ -2681,8 +2671,7 @@ public class GameController : MonoBehaviour {
 					
 					GameObject gameObj = this.gameSymbols [i] [this.selectedCol].gameObject;
 					Vector3 pos = gameObj.transform.position;
-					float newP = pos.y+slideMagnitudeY;
-					pos.y=newP;
+					pos.y+=slideMagnitudeY;
 					
 					gameObj.transform.position = pos;
 				}
