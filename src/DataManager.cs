@@ -84,9 +84,7 @@ public class DataManager
         {
             // Counts changes since the last cloud sync. It is kept in PlayerPrefs so it survives
             // restarts.
-            int prefsCloudIndex = PlayerPrefs.GetInt("asd12e123123412341234fdasdfsadfasdgad", 0);
-
-            return prefsCloudIndex;
+            return PlayerPrefs.GetInt("asd12e123123412341234fdasdfsadfasdgad", 0);
         }
 
         set
@@ -337,21 +335,20 @@ public class DataManager
         {
             float TopScore, MinScore, StartStar, EndStar;
             // old computations
-            LevelData averageLevelData = currentLevel;
-            CalculateStarsVars(averageLevelData, out TopScore, out MinScore, out StartStar, out EndStar);
+            CalculateStarsVars(currentLevel, out TopScore, out MinScore, out StartStar, out EndStar);
             // Maps MinScore..TopScore linearly onto 0..3 stars. With the numbers above, a score of
             // 44.5 gives 1.5, which is one star.
-            float no1 = StartStar + (score - MinScore) * (EndStar - StartStar) / (TopScore - MinScore);
+            float starValue = StartStar + (score - MinScore) * (EndStar - StartStar) / (TopScore - MinScore);
             short stars = 0;
-            if (no1 >= 3)
+            if (starValue >= 3)
             {
                 stars = 3;
             }
-            else if (no1 >= 2)
+            else if (starValue >= 2)
             {
                 stars = 2;
             }
-            else if (no1 >= 0.9f)
+            else if (starValue >= 0.9f)
             {
                 stars = 1;
             }
@@ -586,9 +583,7 @@ public class DataManager
 
             // MemoryStream.ToArray still works after the stream is closed.
             byte[] encodedBytes = ms.ToArray();
-            string encodedString = Convert.ToBase64String(encodedBytes);
-
-            return encodedString;
+            return Convert.ToBase64String(encodedBytes);
         }catch (Exception){
             return null;
         }
@@ -611,13 +606,13 @@ public class DataManager
             if (typeof(PlayerData) == obj.GetType())
             {
 
-                PlayerData o = (PlayerData)obj;
+                PlayerData cloudData = (PlayerData)obj;
 
-                long currentServerIndex = o.LocalChangesCounter;
+                long currentServerIndex = cloudData.LocalChangesCounter;
                 // The incoming save belongs to another account, so local progress is reset and the
                 // counter zeroed. Any cloud copy with at least one recorded change then replaces
                 // it.
-                if (playerData.LocalId != null && playerData.LocalId != o.LocalId)
+                if (playerData.LocalId != null && playerData.LocalId != cloudData.LocalId)
                 {
                     ResetPlayerData();
                     // ResetPlayerData has just raised the counter to 1 through InvalidateData, and
@@ -632,14 +627,14 @@ public class DataManager
                 {
 
                     // This is computed from the incoming episodes before playerData is replaced.
-                    int li = GetPlayerLevelIndex(o.Episodes);
+                    int li = GetPlayerLevelIndex(cloudData.Episodes);
                     this.LastPlayedLevelIndex = li;
                     this.lastLevelIndex = li;
 
-                    playerData = o;
+                    playerData = cloudData;
                     // This pushes the coin count carried in the cloud copy into the store balance
                     // through the Credits setter.
-                    playerData.Credits = o.LocalCredits;
+                    playerData.Credits = cloudData.LocalCredits;
 
                     CheckExtras();
 
@@ -723,10 +718,10 @@ public class DataManager
 
             // Seconds already counted toward the next life. For example, 4000 s elapsed at 1800 s
             // per life gives 400 here, 1400 s until the next life and 2 lives to add.
-            int placeholder = (int) Mathf.Floor(timePassed%maxLivesCountDownSecs);
+            int secondsTowardNextLife = (int) Mathf.Floor(timePassed%maxLivesCountDownSecs);
 
 
-            timeTillNextLife = maxLivesCountDownSecs - placeholder;
+            timeTillNextLife = maxLivesCountDownSecs - secondsTowardNextLife;
 
 
             // The test is strictly greater, so exactly one full period adds nothing until a later
@@ -737,7 +732,7 @@ public class DataManager
                 int livesToAdd = (int) Mathf.Floor(timePassed/maxLivesCountDownSecs);
                 // Setting the timer to now minus the remainder keeps partial progress, so the 400
                 // s above still count toward the next life.
-                instance.playerData.LostLiveTime = this.GetCurrentTime() - placeholder;
+                instance.playerData.LostLiveTime = this.GetCurrentTime() - secondsTowardNextLife;
                 instance.playerData.UpgradesData.PowerUpsList[(int) UpgradeType.Lives].Amount += livesToAdd;
                 // Lives are capped at maxLives, however long the player was away.
                 if (instance.playerData.UpgradesData.PowerUpsList[(int) UpgradeType.Lives].Amount >= maxLives)
@@ -841,14 +836,14 @@ public class DataManager
 
         // Each entry must sit in the slot equal to its UpgradeType value, because lookups index
         // PowerUpsList by (int)UpgradeType.
-        playerData.UpgradesData.PowerUpsList[0] = new UpgradeData((int)UpgradeType.Muffin, 0, 9);
-        playerData.UpgradesData.PowerUpsList[1] = new UpgradeData((int)UpgradeType.Pie, 0, 11);
-        playerData.UpgradesData.PowerUpsList[2] = new UpgradeData((int)UpgradeType.Bubble, 0, 8);
-        playerData.UpgradesData.PowerUpsList[3] = new UpgradeData((int)UpgradeType.FreeCandy, 0, 3);
-        playerData.UpgradesData.PowerUpsList[4] = new UpgradeData((int)UpgradeType.Moves, 0, 5);
-        playerData.UpgradesData.PowerUpsList[5] = new UpgradeData((int)UpgradeType.Repick, 0, 8);
-        playerData.UpgradesData.PowerUpsList[6] = new UpgradeData((int)UpgradeType.Lives, maxLives, 12); 
-        playerData.UpgradesData.PowerUpsList[7] = new UpgradeData((int)UpgradeType.WheelSpin, 1, 10);
+        playerData.UpgradesData.PowerUpsList[(int)UpgradeType.Muffin] = new UpgradeData((int)UpgradeType.Muffin, 0, 9);
+        playerData.UpgradesData.PowerUpsList[(int)UpgradeType.Pie] = new UpgradeData((int)UpgradeType.Pie, 0, 11);
+        playerData.UpgradesData.PowerUpsList[(int)UpgradeType.Bubble] = new UpgradeData((int)UpgradeType.Bubble, 0, 8);
+        playerData.UpgradesData.PowerUpsList[(int)UpgradeType.FreeCandy] = new UpgradeData((int)UpgradeType.FreeCandy, 0, 3);
+        playerData.UpgradesData.PowerUpsList[(int)UpgradeType.Moves] = new UpgradeData((int)UpgradeType.Moves, 0, 5);
+        playerData.UpgradesData.PowerUpsList[(int)UpgradeType.Repick] = new UpgradeData((int)UpgradeType.Repick, 0, 8);
+        playerData.UpgradesData.PowerUpsList[(int)UpgradeType.Lives] = new UpgradeData((int)UpgradeType.Lives, maxLives, 12); 
+        playerData.UpgradesData.PowerUpsList[(int)UpgradeType.WheelSpin] = new UpgradeData((int)UpgradeType.WheelSpin, 1, 10);
     }
 
     public void SetPlayerLevelIndex()
@@ -963,9 +958,7 @@ public class DataManager
     public LevelData loadLevel(int id)
     {
         // Levels are looked up by level id alone, and a missing asset gives null.
-        LevelData map = Resources.Load("Levels/level_" + id) as LevelData;
-
-        return map;
+        return Resources.Load("Levels/level_" + id) as LevelData;
     }
 
     public void destroyLevel(LevelData levelData)
@@ -1219,16 +1212,16 @@ public class PlayerData
         set {
             credits = value;
             
-            int newValue = value - StoreInventory.GetItemBalance("currency_coins");
+            int difference = value - StoreInventory.GetItemBalance("currency_coins");
 
-            if (newValue > 0)
+            if (difference > 0)
             {
-                StoreInventory.GiveItem("currency_coins", newValue);
+                StoreInventory.GiveItem("currency_coins", difference);
 
             }
-            else if (newValue < 0)
+            else if (difference < 0)
             {
-                StoreInventory.TakeItem("currency_coins", -1 * newValue);
+                StoreInventory.TakeItem("currency_coins", -1 * difference);
             }
         }
     }

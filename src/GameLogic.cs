@@ -116,7 +116,7 @@ public class GameLogic
         /** 
           * Computing board state 
          */
-        Dictionary<int, int> currentItemsPos = new Dictionary<int, int>();
+        Dictionary<int, int> symbolCounts = new Dictionary<int, int>();
         // Maps each count to every sprite index that occurs that many times, sorted by count
         // ascending. Counts {3:2, 5:4, 8:2} give 2 → [3, 8] and 4 → [5].
         SortedList<int, ArrayList> reverseIndexes = new SortedList<int, ArrayList>();
@@ -125,34 +125,31 @@ public class GameLogic
             {
                 // Empty cells get the 1-based linear index (i - 1) * noCols + j, the same scheme
                 // FindResultEmptyTable decodes. With 6 columns, cell (2,3) becomes 9.
-                int tmpRow = i - 1;
-                int tmpCol = j;
-
                 // Null or inactive cells count as empty and are left out of the symbol counts.
                 if (currentBoard[i][j] != null && currentBoard[i][j].gameObject.activeInHierarchy == true)
                 {
-                    if (currentItemsPos.ContainsKey(currentBoard[i][j].SpriteIndex))
+                    if (symbolCounts.ContainsKey(currentBoard[i][j].SpriteIndex))
                     {
-                        currentItemsPos[currentBoard[i][j].SpriteIndex]++;
+                        symbolCounts[currentBoard[i][j].SpriteIndex]++;
                     }
                     else
-                        currentItemsPos.Add(currentBoard[i][j].SpriteIndex, 1);
+                        symbolCounts.Add(currentBoard[i][j].SpriteIndex, 1);
                 }
                 else
-                    resultCheckList.Add((tmpRow) * noCols + tmpCol);
+                    resultCheckList.Add((i - 1) * noCols + j);
             }
 
         // compute the reverse index
-        foreach (int spriteIndex in currentItemsPos.Keys)
+        foreach (int spriteIndex in symbolCounts.Keys)
         {
-            if (!reverseIndexes.ContainsKey(currentItemsPos[spriteIndex]))
+            if (!reverseIndexes.ContainsKey(symbolCounts[spriteIndex]))
             {
                 ArrayList indexes = new ArrayList();
                 indexes.Add(spriteIndex);
-                reverseIndexes.Add(currentItemsPos[spriteIndex], indexes);
+                reverseIndexes.Add(symbolCounts[spriteIndex], indexes);
             }
             else
-                reverseIndexes[currentItemsPos[spriteIndex]].Add(spriteIndex);
+                reverseIndexes[symbolCounts[spriteIndex]].Add(spriteIndex);
         }
 
             int commonSpriteIndex = 0; // Al catalea grup are cele mai multe sprite-uri
@@ -182,10 +179,10 @@ public class GameLogic
             // is 4, 6 or 7; with fewer than three distinct counts any of them can be drawn.
             int groupsRange = maxClonesLength < 3 ? 0 : maxClonesLength - 3;
             int crtIndex = UnityEngine.Random.Range(groupsRange, maxClonesLength); // dau random un index intre minim si lungimea maxima
-            // chosenItem is a count, not a sprite index; commonSpriteIndex is then a symbol that
-            // occurs exactly that many times.
-            int chosenItem = reverseIndexes.Keys[crtIndex]; // aleg itemul de pe pozitia random dintro intre mapei
-            commonSpriteIndex = (int)reverseIndexes[chosenItem][UnityEngine.Random.Range(0, reverseIndexes[chosenItem].Count)]; // aleg un item random din lista
+            // chosenCount is not a sprite index; commonSpriteIndex is then a symbol that occurs
+            // exactly that many times.
+            int chosenCount = reverseIndexes.Keys[crtIndex]; // aleg itemul de pe pozitia random dintro intre mapei
+            commonSpriteIndex = (int)reverseIndexes[chosenCount][UnityEngine.Random.Range(0, reverseIndexes[chosenCount].Count)]; // aleg un item random din lista
             // iar apoi aleg un spriteIndex random din  lista acelui item
             int jokerItems = 0; // inregistrez itemii joker care au fost adaugati pt a sti cand ca sa ma opresc din a adauga
 
@@ -194,20 +191,20 @@ public class GameLogic
                 if ((int)((Vector3)result[i]).z != RESULT_SYMBOL_SAME)
                 {
                     // A fixed symbol already on the board is skipped while the board still has
-                    // one of it not yet counted; currentItemsPos is used up per symbol.
-                    if (!currentItemsPos.ContainsKey((int)((Vector3)result[i]).z)) // daca nu se gaseste in cele ce erau pe tabla
+                    // one of it not yet counted; symbolCounts is used up per symbol.
+                    if (!symbolCounts.ContainsKey((int)((Vector3)result[i]).z)) // daca nu se gaseste in cele ce erau pe tabla
                         spriteIndexes2Add.Add((int)((Vector3)result[i]).z);
-                    else if (currentItemsPos[(int)((Vector3)result[i]).z]-- <= 0) // daca gasesc itemi pe tabla pt acel spriteIndex dar am adaugat deja quantida necesara
+                    else if (symbolCounts[(int)((Vector3)result[i]).z]-- <= 0) // daca gasesc itemi pe tabla pt acel spriteIndex dar am adaugat deja quantida necesara
                         spriteIndexes2Add.Add((int)((Vector3)result[i]).z);
                     else
                         continue;
                 }
                 else
                 {
-                    // The first chosenItem SAME cells are taken as already on the board, and only
-                    // the rest are added. With chosenItem 3 and five SAME cells, two copies of
+                    // The first chosenCount SAME cells are taken as already on the board, and only
+                    // the rest are added. With chosenCount 3 and five SAME cells, two copies of
                     // commonSpriteIndex are added.
-                    if (jokerItems++ >= chosenItem)
+                    if (jokerItems++ >= chosenCount)
                         spriteIndexes2Add.Add(commonSpriteIndex);
                 }
             }
@@ -253,8 +250,8 @@ public class GameLogic
             // Decodes the 1-based linear index. With 6 columns, 9 gives row 2, column 3, and 12
             // gives row 2, column 6, because a remainder of 0 means the last column.
             int crtRow = (int)(Mathf.Ceil(randomIndex / (float)noCols));
-            int crtCol = randomIndex % (int)noCols;
-            crtCol = crtCol == 0 ? (int)noCols : crtCol;
+            int crtCol = randomIndex % noCols;
+            crtCol = crtCol == 0 ? noCols : crtCol;
             // If place is not reached, add cells
             // ReSharper disable once CanBeReplacedWithTryCastAndCheckForNull
             if (!items2Add.ContainsKey(crtRow.ToString() + string.Empty + crtCol))
