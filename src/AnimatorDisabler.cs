@@ -7,7 +7,6 @@ public class AnimatorDisabler : MonoBehaviour {
 	/// </summary>
 	public void DisableAnimator()
 	{
-		Animator anim = GetComponent<Animator> ();
-		anim.enabled = false;
+		GetComponent<Animator> ().enabled = false;
 	}
 }

@@ -10,7 +10,7 @@ public class AudioManager : MonoBehaviour {
 	private AudioClip menuMusicClip;
 	private AudioClip gameMusicClip;
 	private AudioClip clickMenuSound;
-	private AudioClip soundEffect1;
+	private AudioClip soundEffectElec;
 	private AudioClip gameOverFail;
 	private AudioClip gameOverPass;
 	private AudioClip specialMoves;
@@ -83,7 +83,7 @@ public class AudioManager : MonoBehaviour {
 		this.menuMusicClip = Resources.Load("Sound/musicmenuormap") as AudioClip;
 		this.gameMusicClip = Resources.Load("Sound/musicinplay") as AudioClip;
 		this.clickMenuSound = Resources.Load("Sound/clickmenu") as AudioClip;
-		this.soundEffect1 = Resources.Load("Sound/electricity") as AudioClip;
+		this.soundEffectElec = Resources.Load("Sound/electricity") as AudioClip;
 		this.gameOverFail = Resources.Load("Sound/gameoverfail") as AudioClip;
 		this.gameOverPass = Resources.Load("Sound/gameoverpass") as AudioClip;
 		this.specialMoves = Resources.Load("Sound/help5moves") as AudioClip;
@@ -107,7 +107,7 @@ public class AudioManager : MonoBehaviour {
 		audioSources [0].clip = this.menuMusicClip;
 		audioSources [1].clip = this.gameMusicClip;
 		audioSources [2].clip = this.clickMenuSound;
-		audioSources [3].clip = this.soundEffect1;
+		audioSources [3].clip = this.soundEffectElec;
 		audioSources [4].clip = this.gameOverFail;
 		audioSources [5].clip = this.gameOverPass;
 		audioSources [6].clip = this.specialMoves;

@@ -128,19 +128,19 @@ public class BonusWheel : MonoBehaviour {
 	public event OnSpinClicked onSpinClickedEvent;
 	
 	public void SpinToggle(){
-		// The first press asks the wheel to stop and uses up one spin from UpgradesData[7]. Once
+		// The first press asks the wheel to stop and uses up one wheel spin. Once
 		// none are left, the wheel time is recorded. After the wheel stops, the next press
 		// collects the prize.
 		if (!collectPrize && !doBreak){
 			doBreak = true;
 			toggleSpinButton.gameObject.SetActive(false);
 
-			if (DataManager.Instance.PlayerData.UpgradesData[7].Amount > 0) {
-				DataManager.Instance.PlayerData.UpgradesData[7].Amount--;
+			if (DataManager.Instance.PlayerData.UpgradesData[(int)UpgradeType.WheelSpin].Amount > 0) {
+				DataManager.Instance.PlayerData.UpgradesData[(int)UpgradeType.WheelSpin].Amount--;
 				DataManager.Instance.InvalidateData();
 			}
 			
-			if (DataManager.Instance.PlayerData.UpgradesData[7].Amount <= 0){
+			if (DataManager.Instance.PlayerData.UpgradesData[(int)UpgradeType.WheelSpin].Amount <= 0){
 				DataManager.Instance.SetLastWheelTime(DataManager.Instance.GetCurrentTime());
 			}
 
@@ -160,7 +160,7 @@ public class BonusWheel : MonoBehaviour {
 					GivePowerUp(3,false);
 					break;
 				case 2:
-					GivePowerUp(6,false);
+					GivePowerUp((int)UpgradeType.Lives,false);
 					break;
 				case 3:
 					GivePowerUp(0,true);// jackpot
@@ -202,8 +202,7 @@ public class BonusWheel : MonoBehaviour {
 			DialogBg.SetActive(false);
 		}
 		
-		Animator anim = GetComponent<Animator>();
-		anim.SetTrigger ("exit");
+		GetComponent<Animator>().SetTrigger ("exit");
 	}
 	
 	IEnumerator WheelAccelRotation(){
@@ -310,10 +309,10 @@ public class BonusWheel : MonoBehaviour {
 	public void GivePowerUp(int index, bool jackPot){
 
 		if (!jackPot) {
-			// Upgrade index 6 holds lives, which is why only that one refreshes livesText.
+			// Only lives refresh livesText.
 			DataManager.Instance.PlayerData.UpgradesData[index].Amount ++;
 			
-			if (index == 6)
+			if (index == (int)UpgradeType.Lives)
 			{
 				livesText.text = ""+DataManager.Instance.PlayerData.UpgradesData[index].Amount;
 			}

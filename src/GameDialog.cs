@@ -82,15 +82,14 @@ public class GameDialog : MonoBehaviour
 	public void RePlayCurrentLevel()
 	{
 		bool needLife = false;
-		bool didTimeExpire;
-		int lifesNow, nextLifeIn;
-		DataManager.Instance.CheckAddLives(out lifesNow, out nextLifeIn, out didTimeExpire);
+		bool hasMaxLives;
+		int timePassed, nextLifeIn;
+		DataManager.Instance.CheckAddLives(out timePassed, out nextLifeIn, out hasMaxLives);
 
 		IABHandler.Instance.CheckLoadInterstetial();
 
-		// A win never needs a life. A loss needs one only when the amount at index 6 is zero or
-		// below.
-		if(!hasWon && DataManager.Instance.PlayerData.UpgradesData[6].Amount <= 0)
+		// A win never needs a life. A loss needs one only when no lives are left.
+		if(!hasWon && DataManager.Instance.PlayerData.UpgradesData[(int)UpgradeType.Lives].Amount <= 0)
 		{
 			needLife = true;
 		}
@@ -133,7 +132,7 @@ public class GameDialog : MonoBehaviour
 
 	public void ShowBuyLivesDialog()
 	{
-		uiSpecialsScript.ShowBuyDialog(6);
+		uiSpecialsScript.ShowBuyDialog((int)UpgradeType.Lives);
 	}
 
 	public void PlayNextLevel()
@@ -149,8 +148,7 @@ public class GameDialog : MonoBehaviour
 		// at 0.2 s. A count of zero animates nothing.
 		for(int i = 0; i < starCount; i++)
 		{
-			Animator starAnim = scoreStars[i].GetComponent<Animator>();
-			starAnim.SetTrigger("enter");
+			scoreStars[i].GetComponent<Animator>().SetTrigger("enter");
 			yield return new WaitForSeconds(0.1f);
 		}
 	}

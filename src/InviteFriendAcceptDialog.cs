@@ -69,7 +69,7 @@ public class InviteFriendAcceptDialog : MonoBehaviour {
 	
 	public void AddRequest(FBAppRequest request)
 	{
-		GameObject newRequest = (GameObject)Instantiate(requestPrefab);
+		GameObject newRequest = Instantiate(requestPrefab);
 		newRequest.SetActive(true);
 		newRequest.transform.SetParent(requestsContainer.transform,false);
 		InviteFriendAcceptEntry entry = newRequest.GetComponent<InviteFriendAcceptEntry>();
@@ -118,7 +118,7 @@ public class InviteFriendAcceptDialog : MonoBehaviour {
 			
 			if (gameObjectsRequests.ContainsKey(request_id))
 			{
-				InviteFriendAcceptEntry entry = (InviteFriendAcceptEntry)gameObjectsRequests[request_id];
+				InviteFriendAcceptEntry entry = gameObjectsRequests[request_id];
 				
 				if (texture != null)
 				{
@@ -163,7 +163,7 @@ public class InviteFriendAcceptDialog : MonoBehaviour {
 					// each async delete. For example, with 3 lives, a max of 5 and 4 gifts
 					// checked, 2 are accepted, the other 2 stay listed, and the limit message
 					// shows.
-					if (DataManager.Instance.PlayerData.UpgradesData[6].Amount + newLives < DataManager.Instance.MaxLives)
+					if (DataManager.Instance.PlayerData.UpgradesData[(int)UpgradeType.Lives].Amount + newLives < DataManager.Instance.MaxLives)
 					{
 						newLives ++;
 						
@@ -171,10 +171,10 @@ public class InviteFriendAcceptDialog : MonoBehaviour {
 						SA_Singleton<SPFacebook>.instance.DeleteRequest(pair.Key, (FBResult result) => {
 							// Re-check the cap when the delete completes, since lives may have
 							// changed meanwhile.
-							if (DataManager.Instance.PlayerData.UpgradesData[6].Amount < DataManager.Instance.MaxLives)
+							if (DataManager.Instance.PlayerData.UpgradesData[(int)UpgradeType.Lives].Amount < DataManager.Instance.MaxLives)
 							{
 								DataManager.Instance.AddLife();
-								heartsText.text = ""+DataManager.Instance.PlayerData.UpgradesData[6].Amount;
+								heartsText.text = ""+DataManager.Instance.PlayerData.UpgradesData[(int)UpgradeType.Lives].Amount;
 							}
 							return;
 						});

@@ -86,7 +86,7 @@ public class InviteFriendDialog : MonoBehaviour {
 		
 	public void AddFriend(FacebookUserInfo friend)
 	{
-		GameObject newFriend = (GameObject)Instantiate(friendPrefab);
+		GameObject newFriend = Instantiate(friendPrefab);
 		newFriend.SetActive(true);
 		newFriend.transform.SetParent(friendsContainer.transform,false);
 		InviteFriendEntry entry = newFriend.GetComponent<InviteFriendEntry>();
@@ -148,13 +148,13 @@ public class InviteFriendDialog : MonoBehaviour {
 	
 	public void OnSubmitClicked()
 	{
-		ArrayList fromIdsArrayList = new ArrayList();
+		ArrayList toIds = new ArrayList();
 		foreach (KeyValuePair<string,InviteFriendEntry> pair in gameObjectsFriends) 
 		{
 			if (pair.Value.IsChecked())
 			{
 				// Clear checks so the next opening starts with nothing selected.
-				fromIdsArrayList.Add(pair.Key);
+				toIds.Add(pair.Key);
 
 				pair.Value.SetChecked(false);
 			}
@@ -162,9 +162,9 @@ public class InviteFriendDialog : MonoBehaviour {
 		
 
 		// With nothing checked, no request is sent and the dialog stays open.
-		if (fromIdsArrayList.Count > 0)
+		if (toIds.Count > 0)
 		{
-			SA_Singleton<SPFacebook>.instance.AskGift("Life","I need Lives",GIFT_OBJECT_FACEBOOK_ID,string.Empty,(string[])fromIdsArrayList.ToArray(typeof(string)));
+			SA_Singleton<SPFacebook>.instance.AskGift("Life","I need Lives",GIFT_OBJECT_FACEBOOK_ID,string.Empty,(string[])toIds.ToArray(typeof(string)));
 			DismissDialog();
 		}
 	}

@@ -29,13 +29,13 @@ public class LeaderBoardDialog : MonoBehaviour  {
 	private GameObject requestsContainer;
 	
 	ArrayList sortedFacebookUserInfo;
-	Dictionary<string, LeaderBoardEntry> requestGameObjs;
+	Dictionary<string, LeaderBoardEntry> entriesByUserId;
 	
 	Animator anim;
 
 	public void Awake(){
 		anim = GetComponent<Animator> ();
-		requestGameObjs = new Dictionary<string, LeaderBoardEntry>();
+		entriesByUserId = new Dictionary<string, LeaderBoardEntry>();
 		
 		// The pool holds one entry per friend plus one for the player. friends must already be
 		// loaded here, or reading Count throws.
@@ -46,7 +46,7 @@ public class LeaderBoardDialog : MonoBehaviour  {
 	{
 		// Entries are built only once. A second pass would re-add the same ids, and Dictionary.Add
 		// throws on a duplicate key. Initialize must have run first.
-		if (requestGameObjs.Count == 0) {
+		if (entriesByUserId.Count == 0) {
 			PopulateLeaderBoardEntries ();
 		}
 	}
@@ -94,34 +94,34 @@ public class LeaderBoardDialog : MonoBehaviour  {
 				}
 
 		for(int i = 0; i < sortedFacebookUserInfo.Count; i++){
-			AddRequest(sortedFacebookUserInfo[i] as FacebookUserInfo, i);
+			AddEntry(sortedFacebookUserInfo[i] as FacebookUserInfo, i);
 		}
 	}
 
 
-	public void AddRequest(FacebookUserInfo request, int position)
+	public void AddEntry(FacebookUserInfo user, int position)
 	{
-		GameObject requestgameobject = gameEntriesPooler.GetPooledObject();
-		requestgameobject.SetActive (true);
-		LeaderBoardEntry entryScript = requestgameobject.GetComponent<LeaderBoardEntry>();
-		entryScript.SetUserName( request.name);
+		GameObject entryObject = gameEntriesPooler.GetPooledObject();
+		entryObject.SetActive (true);
+		LeaderBoardEntry entryScript = entryObject.GetComponent<LeaderBoardEntry>();
+		entryScript.SetUserName( user.name);
 		// The cast truncates the score, so 12.7 shows as "score: 12".
-		entryScript.SetScoreText("score: " + (int)request.CurrentLevelDataInfo.Score);
+		entryScript.SetScoreText("score: " + (int)user.CurrentLevelDataInfo.Score);
 		// Positions are 1-based, so index 0 shows as "1".
 		entryScript.SetPositionText("" + (position+1));
-		requestGameObjs.Add(request.id, entryScript);
+		entriesByUserId.Add(user.id, entryScript);
 		
-		if (request.GetProfileImage(FacebookProfileImageSize.normal) != null)
+		if (user.GetProfileImage(FacebookProfileImageSize.normal) != null)
 		{
-			entryScript.SetImage(request.GetProfileImage(FacebookProfileImageSize.normal));
+			entryScript.SetImage(user.GetProfileImage(FacebookProfileImageSize.normal));
 		}
 	}
 
 	public void SetImage(string friendId, Texture2D image)
 	{
-		if ((requestGameObjs != null) && (requestGameObjs.ContainsKey(friendId)))
+		if ((entriesByUserId != null) && (entriesByUserId.ContainsKey(friendId)))
 		{
-			LeaderBoardEntry entryScript = requestGameObjs[friendId];
+			LeaderBoardEntry entryScript = entriesByUserId[friendId];
 			entryScript.SetImage (image);
 		}
 	}

@@ -40,9 +40,9 @@ public class LevelsMenu : MonoBehaviour {
 			levelButtons[i].GetComponentInChildren<Text>().text = (i + 1) + (levels[i].IsLocked ? " locked" : " " + new string('*', levels[i].Stars));
 		}
 
-		int count, timeRemaining;
+		int timePassed, timeRemaining;
 		bool hasMaxSpins;
-		DataManager.Instance.CheckAddWheelSpin(out count, out timeRemaining, out hasMaxSpins);
+		DataManager.Instance.CheckAddWheelSpin(out timePassed, out timeRemaining, out hasMaxSpins);
 		CheckWheelButton();
 		bonusWheel.onSpinClickedEvent += CheckWheelButton;
 
@@ -75,7 +75,7 @@ public class LevelsMenu : MonoBehaviour {
 
 	private void CheckWheelButton()
 	{
-		wheelButton.SetActive(DataManager.Instance.PlayerData.UpgradesData[7].Amount > 0);
+		wheelButton.SetActive(DataManager.Instance.PlayerData.UpgradesData[(int)UpgradeType.WheelSpin].Amount > 0);
 	}
 
 	public void ShowLevelDialog(int levelId)
@@ -92,7 +92,7 @@ public class LevelsMenu : MonoBehaviour {
 		int timePassed, nextLifeIn;
 		bool hasMaxLives;
 		DataManager.Instance.CheckAddLives(out timePassed, out nextLifeIn, out hasMaxLives);
-		if (DataManager.Instance.PlayerData.UpgradesData[6].Amount <= 0)
+		if (DataManager.Instance.PlayerData.UpgradesData[(int)UpgradeType.Lives].Amount <= 0)
 		{
 			livesDialog.ShowDialog();
 			return;

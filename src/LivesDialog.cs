@@ -34,7 +34,7 @@ public class LivesDialog : MonoBehaviour {
 
 	public void BuyLife()
 	{
-		int price = DataManager.Instance.PlayerData.UpgradesData[6].Price;
+		int price = DataManager.Instance.PlayerData.UpgradesData[(int)UpgradeType.Lives].Price;
 		if (DataManager.Instance.PlayerData.Credits < price)
 		{
 			iapDialog.ShowDialog();

@@ -49,7 +49,7 @@ public class MapFacebook : MonoBehaviour {
 	[SerializeField]
 	private LevelsMenu levelsMenu;
 
-	Dictionary<string,string> usersToPics;
+	Dictionary<string,string> placedUserIds;
 
 	int noFriendsPicsLoaded = 0, noFriendsLevelsLoaded = 0;
 
@@ -66,7 +66,7 @@ public class MapFacebook : MonoBehaviour {
 		SA_Singleton<SPFacebook>.instance.clearEvents ();
 		inviteFriendsDialog.Initialize ();
 		appRequestsDialog.Initialize ();
-		usersToPics = new Dictionary<string,string>();
+		placedUserIds = new Dictionary<string,string>();
 		noFriendsPicsLoaded = 0;
 		if (SA_Singleton<SPFacebook>.instance.IsLoggedIn) {
 			if (SA_Singleton<SPFacebook>.instance.userInfo == null) {
@@ -288,10 +288,10 @@ public class MapFacebook : MonoBehaviour {
 
 			bool isCurrentUser = userInfo.id.Equals(SA_Singleton<SPFacebook>.instance.UserId);	
 		
-			// usersToPics acts as a set of ids already placed on the map. A user is placed once,
+			// placedUserIds acts as a set of ids already placed on the map. A user is placed once,
 			// and only with both a level and a picture.
-			if (userInfo.CurrentLevelDataInfo != null && usersToPics.ContainsKey(userInfo.id) == false && userInfo.GetProfileImage(FacebookProfileImageSize.normal) != null){
-				usersToPics.Add(userInfo.id, userInfo.id);
+			if (userInfo.CurrentLevelDataInfo != null && placedUserIds.ContainsKey(userInfo.id) == false && userInfo.GetProfileImage(FacebookProfileImageSize.normal) != null){
+				placedUserIds.Add(userInfo.id, userInfo.id);
 				if(isCurrentUser){
 					levelsMenu.OnUserImageLoaded(userInfo.GetProfileImage(FacebookProfileImageSize.normal));
 				} else {
@@ -313,7 +313,7 @@ public class MapFacebook : MonoBehaviour {
 	public void ShowLivesDiloag(){
 		// When this upgrade's amount is positive, the friends dialog opens instead of the lives
 		// dialog.
-		if(DataManager.Instance.PlayerData.UpgradesData[6].Amount > 0){
+		if(DataManager.Instance.PlayerData.UpgradesData[(int)UpgradeType.Lives].Amount > 0){
 			this.ShowFriendsDialog();
 		}
 		else {
@@ -327,8 +327,7 @@ public class MapFacebook : MonoBehaviour {
 		if (--PauseDialog.NoDialogs <= 0) {
 			dialogBg.SetActive(false);
 		}
-		Animator anim = livesDialog.GetComponent<Animator>();
-		anim.SetTrigger( "exit");
+		livesDialog.GetComponent<Animator>().SetTrigger( "exit");
 	}
 	
 	/// <summary>

@@ -94,10 +94,10 @@ public class NotificationsHandler : MonoBehaviour
 
 
 			// Calculate how many lives can be added right now
-			int countReceivableLives = DataManager.Instance.MaxLives - DataManager.Instance.PlayerData.UpgradesData[6].Amount;
+			int countReceivableLives = DataManager.Instance.MaxLives - DataManager.Instance.PlayerData.UpgradesData[(int)UpgradeType.Lives].Amount;
 
 			// Notify when next life will be possible to add
-			if (DataManager.Instance.PlayerData.UpgradesData[6].Amount == 0)
+			if (DataManager.Instance.PlayerData.UpgradesData[(int)UpgradeType.Lives].Amount == 0)
 			{
 				// Example: with a 1800 s countdown and 700 s elapsed, residual is 700 and the
 				// first life comes in 1100 s; with 5 lives missing the period is 1100 + 4 * 1800 =
@@ -115,7 +115,7 @@ public class NotificationsHandler : MonoBehaviour
 
 
 			// Calculate how many spins can be added right now
-			countReceivableLives = DataManager.Instance.MaxWheelSpins - DataManager.Instance.PlayerData.UpgradesData[7].Amount;
+			countReceivableLives = DataManager.Instance.MaxWheelSpins - DataManager.Instance.PlayerData.UpgradesData[(int)UpgradeType.WheelSpin].Amount;
 
 			// Scheduled only while spins are below the maximum; the period covers every missing
 			// spin with the same formula as lives.

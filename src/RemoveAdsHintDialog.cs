@@ -23,8 +23,7 @@ public class RemoveAdsHintDialog : MonoBehaviour {
 		PauseDialog.NoDialogs++;
 		gameObject.SetActive(true);
 		dialogBg.SetActive(true);
-		Animator anim = gameObject.GetComponent<Animator>();
-		anim.SetTrigger("enter");
+		gameObject.GetComponent<Animator>().SetTrigger("enter");
 	}
 
 	/// <summary>
@@ -32,8 +31,7 @@ public class RemoveAdsHintDialog : MonoBehaviour {
 	/// </summary>
 	public void DismissDialog()
 	{
-		Animator anim = GetComponent<Animator>();
-		anim.SetTrigger("exit");
+		GetComponent<Animator>().SetTrigger("exit");
 		if ( --PauseDialog.NoDialogs <= 0)
 		{
 			dialogBg.SetActive(false);

@@ -94,14 +94,14 @@ public class SaveManager : MonoBehaviour
 
 
         //Initialize the dataset
-        InitializeCharactersDataset();
+        InitializePlayerDataset();
     }
 
     /// <summary>
     /// Handlers are attached on every call, so calling this twice would fire each success and
     /// failure handler twice.
     /// </summary>
-    public void  InitializeCharactersDataset()
+    public void  InitializePlayerDataset()
     {
         //Open Or Create the dataset
         dataSet = syncManager.OpenOrCreateDataset("playerdata");
@@ -136,7 +136,7 @@ public class SaveManager : MonoBehaviour
     /// <summary>
     /// All progress lives under this one fixed key, so each save overwrites the previous one.
     /// </summary>
-    private string indexToKey()
+    private string GetRecordKey()
     {
 		return "00000";
     }
@@ -147,7 +147,7 @@ public class SaveManager : MonoBehaviour
 			string toSave = DataManager.Instance.getPlayerDataToString ();
 			// The record is written locally first; Synchronize then pushes it and pulls remote
 			// changes.
-			dataSet.Put (indexToKey (), toSave);
+			dataSet.Put (GetRecordKey (), toSave);
 			dataSet.Synchronize ();
 
 			// Runs right after the sync request, before any success or failure is reported.
@@ -201,7 +201,7 @@ public class SaveManager : MonoBehaviour
             // Each merged dataset is synced, emptied and deleted, then synced again; only after
             // that second sync does the local dataset resync and the merge flag clear.
             lambda = (sender, e) => {
-                remoteDataset.Remove(indexToKey());
+                remoteDataset.Remove(GetRecordKey());
                 remoteDataset.Delete();
                 // Unsubscribing stops the second sync from running this cleanup again.
                 remoteDataset.OnSyncSuccess -= lambda;

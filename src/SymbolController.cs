@@ -120,8 +120,7 @@ public class SymbolController : MonoBehaviour
                 symbol.transform.position = new Vector3(this.transform.position.x, this.transform.position.y, this.transform.position.z);
                 symbol.transform.rotation = obj.transform.rotation;
                 ((SpriteRenderer)symbol.GetComponent<Renderer>()).sprite = gameController.ExtrasSprites[controller.crusherIndexes[i]];
-                Animator anim = symbol.GetComponent<Animator>();
-                anim.enabled = true;
+                symbol.GetComponent<Animator>().enabled = true;
                 extras.Add(symbol);
             }
 
@@ -177,10 +176,9 @@ public class SymbolController : MonoBehaviour
         {
             foreach (GameObject symbol in extras)
             {
-                Animator anim = symbol.GetComponent<Animator>();
                 // Disables the animator before returning the object, so a reused extra starts with
                 // its animator off until CopyFrom enables it.
-                anim.enabled = false;
+                symbol.GetComponent<Animator>().enabled = false;
                 symbol.SetActive(false);
             }
             extras.Clear();

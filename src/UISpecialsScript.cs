@@ -210,7 +210,7 @@ public class UISpecialsScript : MonoBehaviour {
 
             GameObject tutorialPrefab = Resources.Load("Prefabs/Tutorial") as GameObject;
 
-            GameObject tutorialContainer = GameObject.Instantiate(tutorialPrefab) as GameObject;
+            GameObject tutorialContainer = GameObject.Instantiate(tutorialPrefab);
             // Passing false keeps the prefab's local layout under this object.
             tutorialContainer.transform.SetParent(this.gameObject.transform, false);
         }
@@ -369,8 +369,8 @@ public class UISpecialsScript : MonoBehaviour {
     }
 
     public void OnItemBought(int itemId) {
-        // Item 6 returns without refreshing a counter. Other ids index specialsTexts directly.
-        if (itemId == 6) {
+        // Lives return without refreshing a counter. Other ids index specialsTexts directly.
+        if (itemId == (int)UpgradeType.Lives) {
             return;
         }
 
@@ -417,7 +417,7 @@ public class UISpecialsScript : MonoBehaviour {
 
     public void ShowIntroSpecial() {
         // The fourth argument passed to the other ShowDialog calls is absent here.
-        introSpecialDialog.ShowDialog((Instantiate(specialResultGridPrefab, Vector3.zero, Quaternion.identity) as GameObject), this.specialLevelDesc, false);
+        introSpecialDialog.ShowDialog(Instantiate(specialResultGridPrefab, Vector3.zero, Quaternion.identity), this.specialLevelDesc, false);
     }
 
     public void ShowBuyDialog(int itemId) {
